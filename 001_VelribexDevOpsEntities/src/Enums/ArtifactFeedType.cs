@@ -1,0 +1,10 @@
+namespace Velribex.DevOps.Entities.Enums
+{
+    /// <summary>
+    /// Nuget is the only feed type defined.
+    /// </summary>
+    public enum ArtifactFeedType
+    {
+        Nuget,
+    }
+}

@@ -1,0 +1,13 @@
+using NuGet.Versioning;
+namespace Velribex.DevOps.Service.Helpers { 
+internal class NugetVersionHelper
+{
+    public static string CleanVersionNumber(string version)
+    {
+        // Standardizes the versions the same way that nuget does
+        var ver = NuGetVersion.Parse(version).ToNormalizedString();
+        ver.Equals(version);
+        return ver;
+    }
+} 
+} 

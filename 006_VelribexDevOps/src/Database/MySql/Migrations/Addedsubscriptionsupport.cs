@@ -1,0 +1,8 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+namespace Velribex.DevOps.Database.MySql.Migrations
+{
+    public partial class Addedsubscriptionsupport : Migration
+    {
+    }
+}

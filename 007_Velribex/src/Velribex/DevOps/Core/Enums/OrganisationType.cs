@@ -1,0 +1,8 @@
+namespace Velribex.DevOps.Core.Enums
+{
+    public enum OrganisationType
+    {
+        AzureDevOps,
+        DevOpsServer
+    }
+}

@@ -1,0 +1,10 @@
+namespace Velribex.DevOps.Core.Enums
+{
+    public enum SmtpSecureMode
+    {
+        None,
+        SSL,
+        TLS,
+        StartTLS
+    }
+}

@@ -1,0 +1,8 @@
+namespace Velribex.DevOps.Core.Models
+{
+  public class SetupOptions
+  {
+    public bool HideConnectionSettings { get; set; }
+    public bool HideAdminPasswordSettings { get; set; }
+  }
+}

@@ -1,0 +1,10 @@
+namespace Velribex.DevOps.Core.Models.WorkItems
+{
+    public enum AgileItemAttachmentType
+    {
+        Embedded,
+        External,
+        Link,
+        Comment
+    }
+}

@@ -1,0 +1,23 @@
+namespace Velribex.Licensing.Api.Core.Contracts
+{
+    public interface ILicenceValidation
+    {
+        string SerialNo { get; set; }
+
+        string EmailAddress { get; set; }
+
+        string Name { get; set; }
+
+        string Company { get; set; }
+
+        string ServerName { get; set; }
+
+        string DabaseName { get; set; }
+
+        string ProductName { get; set; }
+
+        string ProductVersion { get; set; }
+
+        string Edition { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using Velribex.Licensing.Api.Core.Enums;
+
+namespace Velribex.Licensing.Api.Core.Responses
+{
+    public class LicenceDeregisterResponse
+    {
+        public LicenceOperationResult Result { get; set; }
+
+        public string? Token { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using Velribex.Licensing.Api.Core.Enums;
+
+namespace Velribex.Licensing.Api.Core.Responses
+{
+    public class LicenceValidationResponse
+    {
+        public LicenceOperationResult Result { get; set; }
+
+        public string? Licence { get; set; }
+
+        public string? Token { get; set; }
+    }
+}

@@ -1,0 +1,76 @@
+using Velribex.DevOps.Core.Contracts;
+using Velribex.DevOps.Core.Enums;
+using Velribex.DevOps.Entities.Enums;
+using System;
+using System.Collections.Generic;
+
+namespace Velribex.DevOps.Entities
+{
+    public static class FeedExtensions
+    {
+        public static string GetNuGetUrl(this AvailableFeed feed, Organisation organisation)
+        {
+
+            switch (organisation.OrganisationType)
+            {
+                // Cloud feeds live on the separate package host, so only the organisation name
+                // from the URL is reused.
+                case OrganisationType.Cloud:
+                    var components = organisation.GetUrlComponents();
+                    string protocol = "https://pkgs.dev.azure.com/";
+                    string query = "/nuget/v3/index.json";
+                    string proj = string.Empty;
+                    // Project-scoped feeds add a "Project/" path segment; organisation-wide feeds
+                    // have none.
+                    if (!string.IsNullOrWhiteSpace(feed.ProjectName))
+                    {
+                        proj = feed.ProjectName + "/";
+                    }
+
+                    return $"{protocol}{components["name"]}/{proj}_packaging/{feed.Name}{query}";
+
+                case OrganisationType.Server:
+                    // Self-hosted servers serve feeds under the organisation URL itself, so a
+                    // trailing slash there would produce a double slash.
+                    string url = organisation.Url;
+                    string query2 = "/nuget/v3/index.json";
+                    string proj2 = string.Empty;
+                    if (!string.IsNullOrWhiteSpace(feed.ProjectName))
+                    {
+                        proj2 = feed.ProjectName + "/";
+                    }
+
+                    return $"{url}/{proj2}_packaging/{feed.Name}{query2}";
+                default:
+                    throw new Exception("Unexpected organistation type");
+            }
+        }
+
+        public static ArtifactFeed ToNugetFeed(this AvailableFeed feed, Organisation organisation)
+        {
+            return new ArtifactFeed()
+            {
+                FeedType = ArtifactFeedType.Nuget,
+                Url = feed.GetNuGetUrl(organisation),
+                OrganisationId = organisation.Id,
+                RemoteID = feed.RemoteID,
+                Name = feed.Name,
+                Description = feed.Description,
+                ProjectName = feed.ProjectName,
+                IsProjectFeed = !string.IsNullOrWhiteSpace(feed.ProjectName),
+                ProjectRemoteId = feed.ProjectId
+
+            };
+        }
+
+        public static List<ArtifactFeed> ToNuGetFeeds(this IEnumerable<AvailableFeed> feeds, Organisation organisation)
+        {
+            List<ArtifactFeed> results = new List<ArtifactFeed>();
+            foreach (var item in feeds)
+            {
+                results.Add(item.ToNugetFeed(organisation));
+            }
+            return results;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Velribex.Licensing.Api.Client
+{
+    internal interface ISessionService
+    {
+        Task GenerateSessionTokenAsync();
+    }
+}

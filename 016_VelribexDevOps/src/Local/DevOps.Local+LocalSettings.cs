@@ -1,0 +1,22 @@
+using System.IO;
+
+using Microsoft.Data.Sqlite;
+
+namespace Velribex.DevOps.Local;
+
+public static class LocalSettingsExtensions {
+    public static string BuildSqliteConnectionString(this LocalSettings settings) {
+
+        SqliteConnectionStringBuilder build = new();
+
+        string database = settings.Database!;
+
+        // Server is used as the folder and Database as the file name, and both must be set. For
+        // example, folder "data" and "ops.db" give "data/ops.db" on Linux.
+        string path = Path.Combine(settings.Server!, database);
+
+        build.DataSource = path;
+
+        return build.ConnectionString;
+    }
+}
