@@ -12,7 +12,7 @@ public static class StorageConfiguration
     /// Must run before any provider is built, since location and file password are derived from
     /// these values on every build.
     /// </summary>
-    public static void SetCompanyAndProduct(string companName, string productName, bool useLocalConfig)
+    public static void SetCompanyAndProduct(string companName, string productName, bool useLocalConfig = false)
     {
         CompanyName = companName;
         ProductName = productName;

@@ -1,7 +1,7 @@
 using MySqlConnector;
 
 namespace Velribex.DevOps.Local {
-	public static class LocalSettingsExtensions {
+	public static partial class LocalSettingsExtensions {
 		public static string BuildMySqlConnectionString(this LocalSettings settings) {
 			var builder = new MySqlConnectionStringBuilder();
 

@@ -4,7 +4,7 @@ using Microsoft.Data.Sqlite;
 
 namespace Velribex.DevOps.Local;
 
-public static class LocalSettingsExtensions {
+public static partial class LocalSettingsExtensions {
     public static string BuildSqliteConnectionString(this LocalSettings settings) {
 
         SqliteConnectionStringBuilder build = new();

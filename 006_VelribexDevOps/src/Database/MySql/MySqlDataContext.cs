@@ -61,9 +61,11 @@ namespace Velribex.DevOps.Database.MySql {
 		public override async Task<bool> CanConnectToServerAsync() {
 			try {
 				// Opening then closing proves reachability and credentials; any exception is
-				// reported as false rather than thrown.
-				await Database.OpenConnectionAsync();
-				await Database.CloseConnectionAsync();
+				// reported as false rather than thrown. No database is named, so the server
+				// answers before the target database exists.
+				var builder = new MySqlConnectionStringBuilder(ConnectionString) { Database = "" };
+				await using var connection = new MySqlConnection(builder.ConnectionString);
+				await connection.OpenAsync();
 				return true;
 			} catch (Exception) {
 				return false;
@@ -71,10 +73,16 @@ namespace Velribex.DevOps.Database.MySql {
 		}
 
 		/// <inheritdoc />
-		public override Task<bool> ExistsAsync() {
-			// Existence is judged only by whether a connection opens, not by checking that the
-			// schema is present.
-			return CanConnectToServerAsync();
+		public override async Task<bool> ExistsAsync() {
+			// Existence is judged only by whether a connection to the database opens, not by
+			// checking that the schema is present.
+			try {
+				await Database.OpenConnectionAsync();
+				await Database.CloseConnectionAsync();
+				return true;
+			} catch (Exception) {
+				return false;
+			}
 		}
 	}
 }

@@ -1,0 +1,37 @@
+using Velribex.DevOps.Local;
+
+namespace RainyDay.Tests;
+
+public class LocalSettingsTests
+{
+    [Fact]
+    public void ConfigurationHelper_saves_reloads_resets_and_deletes_the_settings_file()
+    {
+        var folder = TestDatabases.NewFolder();
+        var helper = new ConfigurationHelper(folder);
+        Assert.True(helper.Exists);
+        Assert.False(helper.HasConnectionString);
+
+        helper.Update(TestDatabases.Sqlite(folder));
+        var reloaded = new ConfigurationHelper(folder);
+        Assert.Equal("rainyday.db", reloaded.Settings.Database);
+        Assert.True(reloaded.HasConnectionString);
+
+        reloaded.Reset();
+        Assert.Null(new ConfigurationHelper(folder).Settings.Database);
+
+        reloaded.Delete();
+        Assert.False(File.Exists(reloaded.FilePath));
+    }
+
+    [Theory]
+    [InlineData("db01", "", null, null, false, false)]
+    [InlineData("db01", "RainyDay", "sa", " ", false, false)]
+    [InlineData("db01", "RainyDay", null, null, true, true)]
+    [InlineData("db01", "RainyDay", "sa", "secret", false, true)]
+    public void HasConnectionDetails_needs_server_database_and_credentials_unless_trusted(string server, string database, string username, string password, bool trusted, bool expected)
+    {
+        var settings = new LocalSettings { Server = server, Database = database, Username = username, Password = password, TrustedConnection = trusted };
+        Assert.Equal(expected, settings.HasConnectionDetails);
+    }
+}
