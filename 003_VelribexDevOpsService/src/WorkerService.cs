@@ -97,7 +97,7 @@ public class WorkerService : BackgroundService
                 {
                 }
 
-                await _logservice.LogEventAsync(LogEntryType.Information, $"{AppName} v{SystemHelper.SystemVersion} - Heartbeat at: {DateTime.Now}");
+                await _logservice.LogEventAsync(LogEntryType.Information, $"{AppName} v{RainyDayVariables.Version} - Heartbeat at: {DateTime.Now}");
 
 
                 var licenceCheck = await ServiceHost.GetRequiredService<ILicenceHelper>().ValidateRegistrationAsync();

@@ -6,6 +6,7 @@ namespace Velribex.DevOps.Entities.Enums
     public enum PipelineDefinitionType
     {
         Xaml = 1,
-        Classic = 2
+        Classic = 2,
+        YmlPipeline = 3
     }
 }

@@ -74,7 +74,7 @@ namespace Velribex.DevOps.Service.Providers
 
                 switch (branchMode)
                 {
-                    case GitBranchMode.ActiveBranches:
+                    case GitBranchMode.Checkout_All_Branches:
                         // In this mode every branch shares one code folder holding the default
                         // branch clone.
                         var defaultBranchName = repo.GetDefaultBranchName(); // all active work items are to be on the default branch
@@ -154,7 +154,7 @@ namespace Velribex.DevOps.Service.Providers
 
                     // Always wipes and re-clones the default branch into code, whichever branch
                     // was passed.
-                    case GitBranchMode.DefaultBranchOnly:
+                    case GitBranchMode.Default_Branch_Only:
                         var defaultBranchOnlyName = repo.GetDefaultBranchName(); // all active work items are to be on the default branch
                         var defaultBranchOnlyNamePath = Path.Combine(outputLocation, "code");
 
@@ -180,9 +180,9 @@ namespace Velribex.DevOps.Service.Providers
                         }
                         break;
 
-                    // Any mode other than AllBranches does nothing for non-tag branches.
+                    // Any mode other than Store_Branches_In_A_Seperate_Folder does nothing for non-tag branches.
                     default:
-                        if (branchMode == GitBranchMode.AllBranches)   
+                        if (branchMode == GitBranchMode.Store_Branches_In_A_Seperate_Folder)   
                         {
                             var branchName = branch.Name;
                             // Each branch gets its own branches/<name> folder, replaced on every

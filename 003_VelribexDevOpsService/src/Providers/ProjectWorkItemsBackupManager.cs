@@ -27,7 +27,7 @@ namespace Velribex.DevOps.Service.Providers
         public async Task CompleteBackupAsync(int projectBackupId)
         {
             var workItem = await FindAsync(projectBackupId);
-            workItem.Status = BackupStatus.Complete;
+            workItem.Status = BackupStatus.Completed;
             workItem.EndTime = DateTime.Now;
             // Duration is end minus start in local time, so a start at 10:00:00 and an end at
             // 10:02:30 give 00:02:30.

@@ -25,7 +25,7 @@ namespace Velribex.DevOps.Service.Providers
         public async Task CompleteBackupAsync(int projectBackupId)
         {
             var backup = await FindAsync(projectBackupId);
-            backup.Status = BackupStatus.Complete;
+            backup.Status = BackupStatus.Completed;
             backup.EndTime = DateTime.Now;
             // Duration is end minus start, so 09:00 to 09:05 stores five minutes.
             backup.Duration = (backup.EndTime - backup.StartTime);

@@ -74,12 +74,12 @@ public class TaskMaster : TaskBase, ITaskMaster
                 }
                 catch (Exception ex)
                 {
-                    await Logger.LogEventAsync(LogEntryType.SysError, $"Error occurred creating Ouput folder: {ex.ToFullErrorString()}");
+                    await Logger.LogEventAsync(LogEntryType.Error, $"Error occurred creating Ouput folder: {ex.ToFullErrorString()}");
                     return;
                 }
             }
 
-            await Logger.LogEventAsync(LogEntryType.Assertion, $"Backing up to: {configHelper.Settings.OutputFolder}");
+            await Logger.LogEventAsync(LogEntryType.Information, $"Backing up to: {configHelper.Settings.OutputFolder}");
 
             await DoWorkAsync();
             return;
@@ -115,11 +115,11 @@ public class TaskMaster : TaskBase, ITaskMaster
 
             using var organisationRepository = ServiceHost.GetRequiredService<IOrganisationRepository>();
             var backupManager = ServiceHost.GetRequiredService<IBackupManager>();
-            await Logger.LogEventAsync(LogEntryType.Assertion, $"Check for pending backups...  - {DateTime.Now}");
+            await Logger.LogEventAsync(LogEntryType.Information, $"Check for pending backups...  - {DateTime.Now}");
             var pending = await organisationRepository.FindPendingAsync(_licenceEdition);
             if (pending.Any())
             {
-                await Logger.LogEventAsync(LogEntryType.Assertion, $"Found {pending.Count} organisation awaiting backup - {DateTime.Now}");
+                await Logger.LogEventAsync(LogEntryType.Information, $"Found {pending.Count} organisation awaiting backup - {DateTime.Now}");
                 using var backupOrganisationTask = ServiceHost.GetRequiredService<IOrganisationBackupManager>();
                 foreach (Organisation organisation in pending)
                 {
@@ -130,7 +130,7 @@ public class TaskMaster : TaskBase, ITaskMaster
                     try {
                       var pat = organisation.CheckPAT();
                       
-                      if(pat == PATStatus.Valid)
+                      if(pat == PATStatus.Ok)
                         {
                             try
                             {
@@ -149,9 +149,9 @@ public class TaskMaster : TaskBase, ITaskMaster
                         // This is called for every status, Valid included, so deciding whether a
                         // notice is due is left to TryNotifyPATExpiryAsync.
                         await notifcationHelper.TryNotifyPATExpiryAsync(pat, organisation);
-                        if (pat != PATStatus.Valid)
+                        if (pat != PATStatus.Ok)
                         {
-                            await Logger.LogEventAsync(LogEntryType.SysError, $"Skiping Organisation {organisation.Name} due to invalid or expired Personal Access Token (PAT) - {DateTime.Now}");
+                            await Logger.LogEventAsync(LogEntryType.Error, $"Skiping Organisation {organisation.Name} due to invalid or expired Personal Access Token (PAT) - {DateTime.Now}");
                             // A run record was opened by StartBackupAsync before the token check,
                             // so a skipped organisation must close it as failed or the record
                             // stays open.
@@ -159,7 +159,7 @@ public class TaskMaster : TaskBase, ITaskMaster
                             continue;
                         }
                         
-                        await Logger.LogEventAsync(LogEntryType.Assertion, $"Backing up {organisation.Name}: - {DateTime.Now}");
+                        await Logger.LogEventAsync(LogEntryType.Information, $"Backing up {organisation.Name}: - {DateTime.Now}");
                         var backupResult = await backupOrganisationTask.BackupAsync(organisation, curBackId, _licenceEdition);
                         // A result with errors still counts as a finished run: the user is
                         // notified, then the run is completed and timestamped like a success.
@@ -174,7 +174,7 @@ public class TaskMaster : TaskBase, ITaskMaster
                             await ServiceHost.GetRequiredService<INotificationHelper>().NotifyBackupFailureAsync(errorMsg);
                         }
 
-                        await Logger.LogEventAsync(LogEntryType.Assertion, $"Updating {organisation.Name} configuration - timestamp - {DateTime.Now}");
+                        await Logger.LogEventAsync(LogEntryType.Information, $"Updating {organisation.Name} configuration - timestamp - {DateTime.Now}");
                         // Statistics are recorded before the run is completed, and the
                         // organisation's backup time is stamped last.
                         await backupManager.UpdateStatisticsAsync(curBackId);
@@ -199,11 +199,11 @@ public class TaskMaster : TaskBase, ITaskMaster
                         await ServiceHost.GetRequiredService<INotificationHelper>().NotifyBackupFailureAsync(notifcationMsg);
                     }
                 }
-                await Logger.LogEventAsync(LogEntryType.Assertion, $"Completed backup - {DateTime.Now}");
+                await Logger.LogEventAsync(LogEntryType.Information, $"Completed backup - {DateTime.Now}");
             }
             else
             {
-                await Logger.LogEventAsync(LogEntryType.Assertion, $"No pending backups found.  Waiting for next loop  - {DateTime.Now}");
+                await Logger.LogEventAsync(LogEntryType.Information, $"No pending backups found.  Waiting for next loop  - {DateTime.Now}");
             }
 
             // The stored organisation structure is synchronised after the backup pass, whether or
@@ -226,7 +226,7 @@ public class TaskMaster : TaskBase, ITaskMaster
         using var updaterTask = ServiceHost.GetRequiredService<ISyncOrganisationTask>();
         if (await updaterTask.HasPendingSync(edition))
         {
-            await Logger.LogEventAsync(LogEntryType.Assertion, $"Syncronising connection configurations - {DateTime.Now}");
+            await Logger.LogEventAsync(LogEntryType.Information, $"Syncronising connection configurations - {DateTime.Now}");
             await updaterTask.UpdateAllAsync(edition);
         }
     }

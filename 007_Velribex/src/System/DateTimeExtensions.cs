@@ -10,4 +10,10 @@ public static class DateTimeExtensions
     /// </summary>
     public static TimeSpan Since(this DateTime target) => DateTime.Now - target;
     public static TimeSpan Until(this DateTime target) => target - DateTime.Now;
+
+    /// <summary>
+    /// True when more than the span has passed since the target; a missing date counts as older.
+    /// </summary>
+    public static bool OlderThan(this DateTime target, TimeSpan span) => target.Since() > span;
+    public static bool OlderThan(this DateTime? target, TimeSpan span) => !target.HasValue || target.Value.OlderThan(span);
 }

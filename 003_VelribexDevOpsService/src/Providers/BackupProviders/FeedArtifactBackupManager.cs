@@ -25,7 +25,7 @@ namespace Velribex.DevOps.Service.Providers.BackupProviders
         public async Task CompleteBackupAsync(int id)
         {
             var entry = await FindAsync(id);
-            entry.Status = BackupStatus.Complete;
+            entry.Status = BackupStatus.Completed;
             entry.EndTime = DateTime.Now;
             // Duration is derived from the stored start time, e.g. a start at 10:00:00 and an end
             // at 10:02:30 give 00:02:30.
@@ -85,7 +85,7 @@ namespace Velribex.DevOps.Service.Providers.BackupProviders
 
                 FeedId = feedBackupEntry,               
                 FileName = fileName,
-                Status = BackupStatus.Running,
+                Status = BackupStatus.InProgress,
                 StartTime = DateTime.Now,
                 Version= packageVersion.Version,
                 PackageName= package.Name

@@ -29,7 +29,7 @@ namespace Velribex.DevOps.Service.Providers.BackupProviders
         public async Task CompleteBackupAsync(int projectBackupId)
         {
             var entry = await FindAsync(projectBackupId);
-            entry.Status = BackupStatus.Complete;
+            entry.Status = BackupStatus.Completed;
             entry.EndTime = DateTime.Now;
             // EndTime and StartTime are both local times, so Duration is their difference, e.g. a
             // 09:15 start and 09:40 end give 25 minutes.
@@ -83,7 +83,7 @@ namespace Velribex.DevOps.Service.Providers.BackupProviders
                 FeedType = feed.FeedType,
                 Description=feed.Description,
                 RemoteId= feed.RemoteID,
-                Status = BackupStatus.Running,
+                Status = BackupStatus.InProgress,
                 StartTime = DateTime.Now
             };
 
@@ -121,7 +121,7 @@ namespace Velribex.DevOps.Service.Providers.BackupProviders
                 FeedType = feed.FeedType,
                 Description=feed.Description,
                 RemoteId = feed.RemoteID,
-                Status = BackupStatus.Running,
+                Status = BackupStatus.InProgress,
                 StartTime = DateTime.Now
             };
 

@@ -71,7 +71,7 @@ namespace Velribex.DevOps.Service.Providers.Tasks
         {
             var result = new TaskResult();
             var projects = await _projectsRepository.FindProjectsAsync(organisation.Id,edition );
-            await Logger.LogEventAsync(LogEntryType.Info, $"Processing {organisation.Name} - {DateTimeOffset.Now}");
+            await Logger.LogEventAsync(LogEntryType.Information, $"Processing {organisation.Name} - {DateTimeOffset.Now}");
             var configHelper = ServiceHost.GetRequiredService<IConfigurationHelper>();
             string orgFolder = Path.Combine(configHelper.Settings.OutputFolder, organisation.Name)!;
             if (!Directory.Exists(orgFolder)) Directory.CreateDirectory(orgFolder);
@@ -107,7 +107,7 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                     if (!Directory.Exists(projectFolder)) Directory.CreateDirectory(projectFolder);
                     int projectBackupId = await _projectBackupManager.StartBackupAsync(project, backupId, projectFolder);
 
-                    await Logger.LogEventAsync(LogEntryType.Info, $"Processing {organisation.Name} - Project {project.Name} - {DateTime.Now}");
+                    await Logger.LogEventAsync(LogEntryType.Information, $"Processing {organisation.Name} - Project {project.Name} - {DateTime.Now}");
 
                     if (devOpsProvider.EnableRepos && organisation.BackupRepos)
                     {
@@ -204,7 +204,7 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                     catch (Exception ex)
                     {
                         string msg = $"Failure updating the backup for {project.Name}. \n\n Error Details: {ex.ToFullErrorString()};";
-                        await _projectBackupManager.FailBackupAsync(projectBackupId, BackupStatus.Failure, msg);
+                        await _projectBackupManager.FailBackupAsync(projectBackupId, BackupStatus.Failed, msg);
                         result.AddError(msg);
                     }
                 }
@@ -283,7 +283,7 @@ namespace Velribex.DevOps.Service.Providers.Tasks
             }
 
             string repoLocation = Path.Combine(projectFolder, "Repos");
-            await Logger.LogEventAsync(LogEntryType.Info, $"Found {procesableRepos.Count} repositories to backup in {project.Name} - {DateTime.Now}");
+            await Logger.LogEventAsync(LogEntryType.Information, $"Found {procesableRepos.Count} repositories to backup in {project.Name} - {DateTime.Now}");
             string? dlLocation;
             foreach (var repo in procesableRepos)
             {
@@ -297,24 +297,24 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                     if (!string.IsNullOrWhiteSpace(repo.DefaultBranchName))
                     {
                         var remoteBranches = await devOps.FindGitBranchesAsync(repo);
-                        await Logger.LogEventAsync(LogEntryType.Info, $"Found {remoteBranches.Count} branches to backup for {repo.Name} in {project.Name} -  {DateTime.Now}");
+                        await Logger.LogEventAsync(LogEntryType.Information, $"Found {remoteBranches.Count} branches to backup for {repo.Name} in {project.Name} -  {DateTime.Now}");
                         var gitProvider = ServiceHost.GetRequiredService<IGitDownloadProvider>();
                         switch (organisation.GitBranchMode)
                         {
-                            // Default mode keeps all branches but moves the default branch to the
+                            // Checkout_All_Branches keeps all branches but moves the default branch to the
                             // front so it is processed first.
-                            case GitBranchMode.Default:
-                                var defaultBranch = remoteBranches.FindDefaultBranch(repo);
+                            case GitBranchMode.Checkout_All_Branches:
+                                var defaultBranch = remoteBranches.FindDefaultBranch<Branch>(repo);
                                 if (defaultBranch != null)
                                 {
                                     remoteBranches.Remove(defaultBranch);
                                     remoteBranches.Insert(0, defaultBranch);
                                 }
                                 break;
-                            // DefaultOnly fails the whole repo, not just a branch, when the
+                            // Default_Branch_Only fails the whole repo, not just a branch, when the
                             // default branch cannot be found.
-                            case GitBranchMode.DefaultOnly:
-                                defaultBranch = remoteBranches.FindDefaultBranch(repo);
+                            case GitBranchMode.Default_Branch_Only:
+                                defaultBranch = remoteBranches.FindDefaultBranch<Branch>(repo);
                                 if (defaultBranch == null)
                                     throw new Exception("Default branch was not found for repo " + repo.Name);
                                 remoteBranches = new List<Branch>() { defaultBranch };
@@ -325,7 +325,7 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                         {
                             var remoteTags = await devOps.FindGitTagsAsync(repo);
                             // Tags are appended to the branch list and processed through the same
-                            // per-branch loop. In DefaultOnly mode they are still added after the
+                            // per-branch loop. In Default_Branch_Only mode they are still added after the
                             // single default branch.
                             remoteBranches.AddRange(remoteTags);
                         }
@@ -347,7 +347,7 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                             }
                             catch (Exception ex)
                             {
-                                await _branchBackupManager.FailBackupAsync(branchBackupId, BackupStatus.Failure, ex.ToFullErrorString());
+                                await _branchBackupManager.FailBackupAsync(branchBackupId, BackupStatus.Failed, ex.ToFullErrorString());
                                 string msg = $"Error Processing {organisation.Name}, Project {project.Name}, Repo {repo.Name}, Branch {branch.Name} - {DateTime.Now} \n\n {ex.ToFullErrorString()}";
                                 await Logger.LogEventAsync(LogEntryType.Error, msg);
                                 result.AddError(msg);
@@ -357,14 +357,14 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                     else
                     {
                         await _repositoryBackupManager.UpdateBackupAsync(repoBackupId, "No branches found");
-                        await Logger.LogEventAsync(LogEntryType.Info, $" No branches found repositories in repo: {repo.Name} for project: {project.Name} in connection: {organisation.Name} - {DateTime.Now}");
+                        await Logger.LogEventAsync(LogEntryType.Information, $" No branches found repositories in repo: {repo.Name} for project: {project.Name} in connection: {organisation.Name} - {DateTime.Now}");
                     }
                     await _repositoryBackupManager.CompleteBackupAsync(repoBackupId);
                     await _repositoryBackupManager.UpdateStatisticsAsync(repoBackupId);
                 }
                 catch (Exception ex)
                 {
-                    await _repositoryBackupManager.FailBackupAsync(repoBackupId, BackupStatus.Failure, ex.ToFullErrorString());
+                    await _repositoryBackupManager.FailBackupAsync(repoBackupId, BackupStatus.Failed, ex.ToFullErrorString());
                     string msg = $"Error Processing {organisation.Name}, Project {project.Name}, Repo {repo.Name} \n\n {ex.ToFullErrorString()}";
                     await Logger.LogEventAsync(LogEntryType.Error, msg);
                     result.AddError(msg);
@@ -422,7 +422,7 @@ namespace Velribex.DevOps.Service.Providers.Tasks
             try
             {
                 if (!remoteFeeds.Any()) return result;
-                await Logger.LogEventAsync(LogEntryType.Info, $"Backing up artifacts for {organisation.Name} - {DateTime.Now}");
+                await Logger.LogEventAsync(LogEntryType.Information, $"Backing up artifacts for {organisation.Name} - {DateTime.Now}");
                 var nugetFeeds = new List<ArtifactFeed>();
                 if (!organisation.BackupAllArtifacts)
                 {
@@ -468,7 +468,7 @@ namespace Velribex.DevOps.Service.Providers.Tasks
             try
             {
                 if (!remoteFeeds.Any()) return result;
-                await Logger.LogEventAsync(LogEntryType.Info, $"Backing up artifacts for project: {project.Name} - {DateTime.Now}");
+                await Logger.LogEventAsync(LogEntryType.Information, $"Backing up artifacts for project: {project.Name} - {DateTime.Now}");
                 var nugetFeeds = new List<ArtifactFeed>();
                 if (!organisation.BackupAllArtifacts)
                 {
@@ -521,14 +521,14 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                         var packages = feedResult.Item1.Where(x => x.ProtocolType.Equals("nuget", StringComparison.OrdinalIgnoreCase));
                         if (packages.Any())
                         {
-                            await Logger.LogEventAsync(LogEntryType.Info, $"Found {packages.Count()} package(s) for feed: {feed.Name} - {DateTime.Now}");
+                            await Logger.LogEventAsync(LogEntryType.Information, $"Found {packages.Count()} package(s) for feed: {feed.Name} - {DateTime.Now}");
                             var feedName = feed.Name;
                             var outputFolder = CombineWithinFolder(destinationFolder, feedName);
                             if (!Directory.Exists(outputFolder)) Directory.CreateDirectory(outputFolder);
                             foreach (var package in packages)
                             {
                                 string packageFolder = outputFolder;
-                                await Logger.LogEventAsync(LogEntryType.Info, $"Found {package.Versions.Count} version(s) for package: {package.Name} - {DateTime.Now}");
+                                await Logger.LogEventAsync(LogEntryType.Information, $"Found {package.Versions.Count} version(s) for package: {package.Name} - {DateTime.Now}");
                                 try
                                 {
                                     // A plain SynchronizationContext is installed so that
@@ -590,7 +590,7 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                     }
                     catch (Exception ex)
                     {
-                        await _feedBackupManager.FailBackupAsync(feedBackUpId, BackupStatus.Failure, ex.ToFullErrorString());
+                        await _feedBackupManager.FailBackupAsync(feedBackUpId, BackupStatus.Failed, ex.ToFullErrorString());
                         string msg = $"Error obtaining package information for artifact: {feed.Name} - {DateTime.Now} \n\n {ex.ToFullErrorString()}";
                         await Logger.LogEventAsync(LogEntryType.Error, msg);
                         result.AddError(msg);
@@ -625,7 +625,7 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                 {
                     var workItemsLocation = Path.Combine(projectFolder, "WorkItems");
                     if (!Directory.Exists(workItemsLocation)) Directory.CreateDirectory(workItemsLocation);
-                    await Logger.LogEventAsync(LogEntryType.Info, $"Found {workItemTypes.Count()} work item types to backup in {project.Name} - {DateTime.Now}");
+                    await Logger.LogEventAsync(LogEntryType.Information, $"Found {workItemTypes.Count()} work item types to backup in {project.Name} - {DateTime.Now}");
                     var agileItems = await devOps.FindWorkItemsAsync(workItemTypes, project, organisation);
                     if (agileItems.Any())
                     {
@@ -708,7 +708,7 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                                     string msg = $"Error downloading attachment {attachment.RemoteId} for work item {agileItem.Id} \n\n";
                                     msg += "Error Details:\n";
                                     msg += ex.ToFullErrorString();
-                                    await _workItemsBackupManager.FailBackupAsync(attachmentbackupItemId, BackupStatus.Failure, msg);
+                                    await _workItemsBackupManager.FailBackupAsync(attachmentbackupItemId, BackupStatus.Failed, msg);
                                     // Rethrowing makes one failed attachment fail the whole work
                                     // item. The remaining attachments of that item are not
                                     // attempted.
@@ -723,7 +723,7 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                     {
                         string msg = $"Error backing up work item id: {agileItem.Id} for project: " +
                             $"\n\n Error Details: \n {ex.ToFullErrorString()}";
-                        await _workItemsBackupManager.FailBackupAsync(workItemBackupId, BackupStatus.Failure, msg);
+                        await _workItemsBackupManager.FailBackupAsync(workItemBackupId, BackupStatus.Failed, msg);
                         result.AddError(msg);
                     }
                 }, maxDegreeOfParallelism: 10, scheduler: TaskScheduler.FromCurrentSynchronizationContext());

@@ -15,7 +15,7 @@ namespace Velribex.DevOps.Entities
             {
                 // Cloud feeds live on the separate package host, so only the organisation name
                 // from the URL is reused.
-                case OrganisationType.Cloud:
+                case OrganisationType.AzureDevOps:
                     var components = organisation.GetUrlComponents();
                     string protocol = "https://pkgs.dev.azure.com/";
                     string query = "/nuget/v3/index.json";
@@ -29,7 +29,7 @@ namespace Velribex.DevOps.Entities
 
                     return $"{protocol}{components["name"]}/{proj}_packaging/{feed.Name}{query}";
 
-                case OrganisationType.Server:
+                case OrganisationType.DevOpsServer:
                     // Self-hosted servers serve feeds under the organisation URL itself, so a
                     // trailing slash there would produce a double slash.
                     string url = organisation.Url;

@@ -30,5 +30,17 @@ namespace Velribex.DevOps.Entities
                     break;
             }
         }
+
+        /// <summary>
+        /// Expired once PATExpiry has passed, Expiring within a week of it, otherwise Ok; with no
+        /// expiry date set the token is taken as Ok and the remote decides.
+        /// </summary>
+        public static PATStatus CheckPAT(this Organisation organisation)
+        {
+            if (!organisation.PATExpiry.HasValue) return PATStatus.Ok;
+            if (organisation.PATExpiry.Value <= DateTime.Now) return PATStatus.Expired;
+            if (organisation.PATExpiry.Value.Until() <= TimeSpan.FromDays(7)) return PATStatus.Expiring;
+            return PATStatus.Ok;
+        }
     }
 }

@@ -1,3 +1,4 @@
+using Velribex.DevOps.Core.Extensions;
 using Velribex.DevOps.Core.Models;
 using MailKit.Net.Smtp;
 using MailKit.Security;
@@ -13,6 +14,11 @@ namespace Velribex.DevOps.Logic
     internal class EmailService : Core.Contracts.IEmailService, IDisposable
     {
         private EmailSettings _emailSettings;
+
+        /// <summary>
+        /// The subject and HTML text of the notification set by SetMessageAsync.
+        /// </summary>
+        public EmailMessage Message { get; private set; }
 
         public EmailService(IOptions<EmailSettings> emailSettings)
         {
@@ -100,6 +106,29 @@ namespace Velribex.DevOps.Logic
                 // and stack trace are dropped.
                 throw new InvalidOperationException(ex.Message);
             }
+        }
+
+        /// <summary>
+        /// Loads the template of the notification type: its first line is the subject, the rest the
+        /// HTML text.
+        /// </summary>
+        public Task SetMessageAsync(Entities.Enums.NotificationType notificationType)
+        {
+            var template = this.LoadResourceString($"Templates.{notificationType}.html").Replace("\r\n", "\n");
+            var lines = template.Split('\n', 2);
+            Message = new EmailMessage { Subject = lines[0].Trim(), Text = lines.Length > 1 ? lines[1].Trim() : string.Empty };
+            return Task.CompletedTask;
+        }
+
+        public Task SendAsync(string email)
+        {
+            return SendEmailAsync(email, Message.Subject, Message.Text);
+        }
+
+        public class EmailMessage
+        {
+            public string Subject { get; set; }
+            public string Text { get; set; }
         }
 
         #region IDisposable

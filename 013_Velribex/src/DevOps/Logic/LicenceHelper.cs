@@ -6,7 +6,6 @@ using Velribex.DevOps.Entities;
 using Velribex.DevOps.Entities.Enums;
 using Velribex.DevOps.Local;
 using Velribex.DevOps.Logic.Contracts;
-using Velribex.DevOps.Logic.Exceptions;
 using Velribex.DevOps.Logic.Models;
 using Velribex.Licensing.Api.Client;
 using Velribex.Licensing.Api.Core.Helpers;
@@ -43,7 +42,7 @@ namespace Velribex.DevOps.Logic
             {
                 var expiryDate = rcActivator.GetExpiryDate();
 
-                var licenceType = rcActivator.CheckLicenceIsATrial() ? LicenceType.Trial : LicenceType.Full;
+                var licenceType = rcActivator.CheckLicenceIsATrial() ? LicenceType.Trial : LicenceType.Standard;
 
                 await _settingsRepository.UpdateLicenceAsync(licence, expiryDate, licenceType, licenceToken);
             }
@@ -188,7 +187,7 @@ namespace Velribex.DevOps.Logic
             var resultValue = rcActivator.ValidateLicence(serialNo, licenceeName, licenceeEmailAddress, licenceeCompany, RainyDayVariables.Version.ToString(2), _configurationHelper.Settings.Server, _configurationHelper.Settings.Database, edition, isSubscription);
             if (resultValue.result != ValidationResult.Valid)
             {
-                return Edition.Basic;
+                return Edition.Invalid;
             }
 
             return rcActivator.GetEdition();
@@ -228,7 +227,7 @@ namespace Velribex.DevOps.Logic
 
                 if (settings == null || !settings.Registered || string.IsNullOrWhiteSpace(settings.Licence))
                 {
-                    return ProductEdition.Basic;
+                    return ProductEdition.Invalid;
                 }
 
                 var licence = EncryptionHelper.DecryptString(settings.Licence, settings.LicenceSalt);
@@ -237,7 +236,7 @@ namespace Velribex.DevOps.Logic
             }
             catch (Exception)
             {
-                return ProductEdition.Basic;
+                return ProductEdition.Invalid;
             }
         }
 
@@ -259,7 +258,7 @@ namespace Velribex.DevOps.Logic
             else
             {
                 localRegistrationIsValid = false;
-                _edition = ProductEdition.Basic;
+                _edition = ProductEdition.Invalid;
                 if (localResult.messages != null && localResult.messages.Any())
                 {
                     result.Messages.AddRange(localResult.messages);
@@ -271,10 +270,10 @@ namespace Velribex.DevOps.Logic
                 var onlineResult = await ValidateOnlineAsync();
                 if (!onlineResult.result)
                 {
-                    result.Valid = ValidationResult.SerialNoInvalid;
+                    result.Valid = ValidationResult.InvalidSerialNo;
                     result.Details = new LicenceDetails
                     {
-                        Edition = ProductEdition.Basic
+                        Edition = ProductEdition.Invalid
                     };
                     if (onlineResult.messages.Any())
                     {
@@ -306,7 +305,7 @@ namespace Velribex.DevOps.Logic
 
                 if (settings == null || !settings.Registered || string.IsNullOrWhiteSpace(settings.Licence))
                 {
-                    return (ValidationResult.SerialNoInvalid, new LicenceDetails { Edition = ProductEdition.Basic }, new List<string>
+                    return (ValidationResult.InvalidSerialNo, new LicenceDetails { Edition = ProductEdition.Invalid }, new List<string>
                     {
                         "Func: Licence Empty Null Check",
                         "Settings are empty, system is not registered or licence is blank"
@@ -347,7 +346,7 @@ namespace Velribex.DevOps.Logic
                     messages.Add($"{Environment.NewLine} {Environment.NewLine} Licence: {Environment.NewLine}");
                     messages.Add(licence);
 
-                    return (resultValue.result, new LicenceDetails { Edition = ProductEdition.Basic }, messages);
+                    return (resultValue.result, new LicenceDetails { Edition = ProductEdition.Invalid }, messages);
                 }
 
                 var edition = rcActivator.GetEdition();
@@ -366,7 +365,7 @@ namespace Velribex.DevOps.Logic
                     "Func: CheckLocalRegistrationAsync",
                     ex.Message
                 };
-                return (ValidationResult.SerialNoInvalid, new LicenceDetails { Edition = ProductEdition.Basic }, messages);
+                return (ValidationResult.InvalidSerialNo, new LicenceDetails { Edition = ProductEdition.Invalid }, messages);
             }
 
         }
@@ -375,13 +374,13 @@ namespace Velribex.DevOps.Logic
         {
             if (result != ValidationResult.Valid)
             {
-                return (result, ProductEdition.Basic);
+                return (result, ProductEdition.Invalid);
             }
             else
             {
-                if (edition == ProductEdition.Basic)
+                if (edition == ProductEdition.Invalid)
                 {
-                    return (ValidationResult.SerialNoInvalid, ProductEdition.Basic);
+                    return (ValidationResult.InvalidSerialNo, ProductEdition.Invalid);
                 }
             }
             return (result, edition);

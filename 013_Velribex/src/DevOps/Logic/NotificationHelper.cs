@@ -45,26 +45,26 @@ namespace Velribex.DevOps.Logic
                         valueSet.Add(PlaceHolders.Organisation.Name, organisation.Name);
                         valueSet.Add(PlaceHolders.Organisation.PATExpiryDate, organisation.PATExpiry.Value.ToShortDateString());
 
-                        await SendNotificationAsync(NotificationType.PATTokenExpired, settings.AdminEmailAddress, valueSet);
+                        await SendNotificationAsync(NotificationType.PATExpired, settings.AdminEmailAddress, valueSet);
                         break;
                     }
-                case PATStatus.ExpiringSoon:
+                case PATStatus.Expiring:
                     {
                         var valueSet = BuildSystemDictionary(settings);
                         valueSet.Add(PlaceHolders.Organisation.Name, organisation.Name);
                         valueSet.Add(PlaceHolders.Organisation.PATExpiryDate, organisation.PATExpiry.Value.ToShortDateString());
 
-                        await SendNotificationAsync(NotificationType.PATTokenExpiringSoon, settings.AdminEmailAddress, valueSet);
+                        await SendNotificationAsync(NotificationType.PATExpiring, settings.AdminEmailAddress, valueSet);
 
                         break;
                     }
-                case PATStatus.Unstable:
+                case PATStatus.Invalid:
                     {
                         var valueSet = BuildSystemDictionary(settings);
                         valueSet.Add(PlaceHolders.Organisation.Name, organisation.Name);
                         valueSet.Add(PlaceHolders.Organisation.PATExpiryDate, organisation.PATExpiry.Value.ToShortDateString());
 
-                        await SendNotificationAsync(NotificationType.PATTokenUnstable, settings.AdminEmailAddress, valueSet);
+                        await SendNotificationAsync(NotificationType.PATInvalid, settings.AdminEmailAddress, valueSet);
                         break;
                     }
 
@@ -77,13 +77,13 @@ namespace Velribex.DevOps.Logic
         public async Task SendTestEmailAsync(EmailSettings emailConfig)
         {
             var settings = await _settingsRepository.FindAsync();
-            await SendNotificationAsync(Entities.Enums.NotificationType.TestEmail, settings.AdminEmailAddress, BuildSystemDictionary(settings), emailConfig);
+            await SendNotificationAsync(Entities.Enums.NotificationType.SettingsTest, settings.AdminEmailAddress, BuildSystemDictionary(settings), emailConfig);
         }
 
         public async Task NotifyUnlicensedAsync()
         {
             var settings = await _settingsRepository.FindAsync();
-            await SendNotificationAsync(Entities.Enums.NotificationType.Unlicensed, settings.AdminEmailAddress, BuildLicenceDictionary(settings));
+            await SendNotificationAsync(Entities.Enums.NotificationType.NotLicenced, settings.AdminEmailAddress, BuildLicenceDictionary(settings));
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace Velribex.DevOps.Logic
             // rather than leaving a stray "\r". Example: "a\r\nb" becomes "a<br />b".
             exMsg = exMsg.ToString().Replace(Environment.NewLine, "<br />").Replace("\n", "<br />");
            
-            await SendNotificationAsync(NotificationType.BackupServiceFailure, settings.AdminEmailAddress, BuildExceptionDictionary(settings, exMsg));
+            await SendNotificationAsync(NotificationType.BackupFailureWarning, settings.AdminEmailAddress, BuildExceptionDictionary(settings, exMsg));
         }
 
         /// <summary>
@@ -116,8 +116,10 @@ namespace Velribex.DevOps.Logic
         {
             if (emailConfig == null)
             {
-                emailConfig = await _settingsRepository.GetEmailConfig();
+                emailConfig = await _notificationRepository.FetchSettingsAsync();
             }
+            // No mail server is configured yet, so there is nothing to send through.
+            if (emailConfig == EmailSettings.Empty) return;
 
             using var emailService = new EmailService(emailConfig);
             await emailService.SetMessageAsync(notificationType);
@@ -133,10 +135,7 @@ namespace Velribex.DevOps.Logic
             // no log entry.
             await emailService.SendAsync(recieverEmailAddress);
 
-            // The description is always taken from BackupServiceFailure, whatever notificationType
-            // is sent.
-            var logEntry = new NotificationLogEntry(notificationType, NotificationType.BackupServiceFailure.Description(), $"To: {recieverEmailAddress}", emailService.Message.Text);
-            await _notificationRepository.AddLogEntryAsync(logEntry);
+            await _notificationRepository.InsertNotificationLogEntryAsync(notificationType, emailService.Message.Subject, $"To: {recieverEmailAddress}{Environment.NewLine}{emailService.Message.Text}");
         }
 
         private Dictionary<string, string> BuildExceptionDictionary(Settings settings, Exception ex)
@@ -170,7 +169,7 @@ namespace Velribex.DevOps.Logic
             var valueSet = new Dictionary<string, string>()
             {
                 { PlaceHolders.System.ProductName, "RainyDay Backup Service" },
-                { PlaceHolders.System.ProductVersion, SystemHelper.SystemVersion.ToString(2) },
+                { PlaceHolders.System.ProductVersion, RainyDayVariables.Version.ToString(2) },
                 { PlaceHolders.System.DateStamp, DateTime.Now.ToString("R",CultureInfo.CurrentCulture) }
             };
 
@@ -178,14 +177,14 @@ namespace Velribex.DevOps.Logic
         }
 
         /// <summary>
-        /// Requires settings.LicenceExpiry to have a value; Value throws on null.
+        /// An unlicensed install has no expiry date, which leaves that placeholder blank.
         /// </summary>
         private Dictionary<string, string> BuildLicenceDictionary(Settings settings)
         {
             var valueSet = BuildSystemDictionary(settings);
             var fields = new Dictionary<string, string>()
             {
-                { PlaceHolders.Licence.ExpiryDate, settings.LicenceExpiry.Value.ToString("R",CultureInfo.CurrentCulture) },
+                { PlaceHolders.Licence.ExpiryDate, settings.LicenceExpiry?.ToString("R",CultureInfo.CurrentCulture) },
                 { PlaceHolders.Licence.LicenceeName, settings.LicenceeName },
                 { PlaceHolders.Licence.LicenceeCompany, settings.LicenceeCompany }
             };

@@ -9,7 +9,7 @@ namespace Velribex.Common.Activation.BrineRel
             // Every edition is passed through unchanged.
             switch (target)
             {
-                default: return target;
+                default: return (ProductEdition)target;
             }
         }
     }

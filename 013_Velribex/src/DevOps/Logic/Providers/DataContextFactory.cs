@@ -50,7 +50,7 @@ namespace Velribex.DevOps.Logic.Providers
             IDataContext context;
             switch (connectionSettings.ConnectionType)
             {
-                case ConnectionType.MsSql:
+                case ConnectionType.Microsoft_Sql_Server:
                     context = MsSqlDataContext.WithSettings(connectionSettings);
                     break;
 

@@ -8,14 +8,13 @@ using Velribex.DevOps.Entities;
 using Velribex.DevOps.Logic.Contracts;
 using AppSoftware.LicenceEngine.KeyVerification;
 using Velribex.DevOps.Core.Enums;
-using Velribex.DevOps.Core.Helpers.Extentions;
 using Microsoft.EntityFrameworkCore;
 
 namespace Velribex.DevOps.Logic.Repositories
 {
     /// <summary>
     /// Repository for organisations; every edition-limited query caps rows through the same Take
-    /// counts, so Professional 1, Team 2 and Corporate 5 must stay equal in FindAsync,
+    /// counts, so Free 1, Standard 2 and Professional 5 must stay equal in FindAsync,
     /// FilterByEdition and CountAvailableAsync.
     /// </summary>
     internal class OrganisationRepository : RepositoryBase, IOrganisationRepository
@@ -33,16 +32,16 @@ namespace Velribex.DevOps.Logic.Repositories
             List<Organisation> result;
             switch (edition)
             {
-                case ProductEdition.Professional:
+                case ProductEdition.Free:
                     result = await DataContext.Organisations.Take(1).ToListAsync();
                     break;
-                case ProductEdition.Team:
+                case ProductEdition.Standard:
                     result = await DataContext.Organisations.Take(2).ToListAsync();
                     break;
-                case ProductEdition.Corporate:
+                case ProductEdition.Professional:
                     result = await DataContext.Organisations.Take(5).ToListAsync();
                     break;
-                case ProductEdition.Unlimited:
+                case ProductEdition.Enterprise:
                     result = await DataContext.Organisations.ToListAsync();
                     break;
                 default:
@@ -312,13 +311,13 @@ namespace Velribex.DevOps.Logic.Repositories
         {
             switch (edition)
             {
-                case ProductEdition.Professional:
+                case ProductEdition.Free:
                     return target.Take(1);
-                case ProductEdition.Team:
+                case ProductEdition.Standard:
                     return target.Take(2);
-                case ProductEdition.Corporate:
+                case ProductEdition.Professional:
                     return target.Take(5);
-                case ProductEdition.Unlimited:
+                case ProductEdition.Enterprise:
                     return target;
                 default:
                     return target.Take(0);
@@ -326,25 +325,25 @@ namespace Velribex.DevOps.Logic.Repositories
         }
 
         /// <summary>
-        /// Returns -1 for Unlimited, otherwise the remaining free slots, never below 0; e.g. Team
-        /// with 1 stored returns 2 - 1 = 1.
+        /// Returns -1 for Enterprise, otherwise the remaining free slots, never below 0; e.g.
+        /// Standard with 1 stored returns 2 - 1 = 1.
         /// </summary>
         public async Task<int> CountAvailableAsync(ProductEdition edition)
         {
-            if (edition.Equals(ProductEdition.Unlimited))
+            if (edition.Equals(ProductEdition.Enterprise))
                 return -1;
 
             var limit = 0;
 
             switch (edition)
             {
-                case ProductEdition.Professional:
+                case ProductEdition.Free:
                     limit = 1;
                     break;
-                case ProductEdition.Team:
+                case ProductEdition.Standard:
                     limit = 2;
                     break;
-                case ProductEdition.Corporate:
+                case ProductEdition.Professional:
                     limit = 5;
                     break;
 

@@ -27,16 +27,16 @@ class ProjectsRepository : RepositoryBase, IProjectsRepository
 
         switch (edition)
         {
-            case ProductEdition.Personal:
+            case ProductEdition.Free:
                 query = query.Take(5);
                 break;
-            case ProductEdition.Professional:
+            case ProductEdition.Standard:
                 query = query.Take(20);
                 break;
-            case ProductEdition.Enterprise:
+            case ProductEdition.Professional:
                 query = query.Take(50);
                 break;
-            case ProductEdition.Ultimate:
+            case ProductEdition.Enterprise:
                 UpdateRepos(query, edition);
                 return await query.ToListAsync();
             default:
@@ -77,7 +77,7 @@ class ProjectsRepository : RepositoryBase, IProjectsRepository
         var prj = await FindProjectAsync(project.RemoteId);
         if(prj == null)
         {
-            if (project.RemoteState == ProjectState.Deleted || project.RemoteState == ProjectState.DeletePending)
+            if (project.RemoteState == ProjectState.Deleted || project.RemoteState == ProjectState.Deleting)
             {
                 return;
             }
@@ -87,7 +87,7 @@ class ProjectsRepository : RepositoryBase, IProjectsRepository
         }
         else
         {
-            if (project.RemoteState == ProjectState.Deleted || project.RemoteState == ProjectState.DeletePending)
+            if (project.RemoteState == ProjectState.Deleted || project.RemoteState == ProjectState.Deleting)
             {
                 DataContext.Projects.Remove(prj);
             }
@@ -133,18 +133,18 @@ class ProjectsRepository : RepositoryBase, IProjectsRepository
 
         switch (licenceEdition)
         {
-            case ProductEdition.Ultimate:
+            case ProductEdition.Enterprise:
                 return;
-            case ProductEdition.Professional:
+            case ProductEdition.Standard:
                 allowed = 5;
                 break;
-            case ProductEdition.Enterprise:
+            case ProductEdition.Professional:
                 allowed = 20;
                 break;
-            case ProductEdition.Personal:
+            case ProductEdition.Free:
                 allowed = 1;
                 break;
-            case ProductEdition.Unknown:
+            case ProductEdition.Invalid:
                 break;
             default:
                 break;

@@ -45,7 +45,7 @@ class SettingsRepository : RepositoryBase, ISettingsRepository
     {
         var current = GetSystemVersion();
 
-        if (current == null || (!current.Equals(SystemHelper.SystemVersion) && current < SystemHelper.SystemVersion))
+        if (current == null || (!current.Equals(RainyDayVariables.Version) && current < RainyDayVariables.Version))
         {
             if (current > new Version(0, 9, 9999,999))
             {
@@ -58,7 +58,7 @@ class SettingsRepository : RepositoryBase, ISettingsRepository
     {
         var current = await GetSystemVersionAsync();
 
-        if (current == null || (!current.Equals(SystemHelper.SystemVersion) && current < SystemHelper.SystemVersion))
+        if (current == null || (!current.Equals(RainyDayVariables.Version) && current < RainyDayVariables.Version))
         {
             if (current > new Version(0, 9, 9999, 999))
             {
@@ -205,9 +205,9 @@ class SettingsRepository : RepositoryBase, ISettingsRepository
             DataContext.Settings.Add(settings);
         }
 
-        if (settings.VersionNo != null && settings.VersionNo.Equals(SystemHelper.SystemVersion.ToString())) return;
+        if (settings.VersionNo != null && settings.VersionNo.Equals(RainyDayVariables.Version.ToString())) return;
 
-        settings.VersionNo = SystemHelper.SystemVersion.ToString();
+        settings.VersionNo = RainyDayVariables.Version.ToString();
         settings.DatabaseModelUpdated = DateTime.Now;
 
         await DataContext.SaveChangesAsync();

@@ -23,7 +23,7 @@ namespace Velribex.Common.Activation.BrineRel
         {
             _licenceValue = licenceValue;
         }
-        public (ValidationResult, List<ValidationResult>) ValidateLicence(string serialNo, string username, string emailAddress, string company, string version, string server, string database, string edition, bool isSubscription)
+        public (ValidationResult result, List<ValidationResult> resultFailureStages) ValidateLicence(string serialNo, string username, string emailAddress, string company, string version, string server, string database, string edition, bool isSubscription)
         {
             return CheckLicence(serialNo, username, emailAddress, company, version, server, database, edition, isSubscription);
         }

@@ -12,7 +12,7 @@ namespace Microsoft.TeamFoundation.Build.WebApi
             write.Name = item.Name;
             write.ProjectId = project.Id;
             write.RemoteId = item.Id;
-            write.BuildType = item.Type;
+            write.BuildType = (Velribex.DevOps.Entities.Enums.PipelineDefinitionType)item.Type;
             return write;
         }
 
@@ -26,7 +26,7 @@ namespace Microsoft.TeamFoundation.Build.WebApi
             write.Name = item.Name;
             write.ProjectId = project.Id;
             write.RemoteId = item.Id;
-            write.BuildType = item.Type;
+            write.BuildType = (Velribex.DevOps.Entities.Enums.PipelineDefinitionType)item.Type;
 
             if (item.Process is YamlProcess)
             {
@@ -34,7 +34,7 @@ namespace Microsoft.TeamFoundation.Build.WebApi
             }
             else
             {
-                write.BuildType = Velribex.DevOps.Entities.Enums.PipelineDefinitionType.BuildPipeline;
+                write.BuildType = Velribex.DevOps.Entities.Enums.PipelineDefinitionType.Classic;
             }
 
 
@@ -53,7 +53,7 @@ namespace Microsoft.TeamFoundation.Build.WebApi
             write.RemoteId = item.Id;
             write.Description = item.Description;
             write.IsReleasePipeline = true;
-            write.BuildType = Velribex.DevOps.Entities.Enums.PipelineDefinitionType.BuildPipeline;
+            write.BuildType = Velribex.DevOps.Entities.Enums.PipelineDefinitionType.Classic;
 
             return write;
         }
