@@ -1,6 +1,13 @@
 // Replacement for Microsoft.TeamFoundation.Build.WebApi and
 // Microsoft.VisualStudio.Services.ReleaseManagement.WebApi (not served by any registry): the
 // pipeline definition types of the Azure DevOps REST API that the program reads.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Microsoft.VisualStudio.Services.WebApi;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
 namespace Microsoft.TeamFoundation.Build.WebApi
 {
     public enum DefinitionType
@@ -28,12 +35,46 @@ namespace Microsoft.TeamFoundation.Build.WebApi
 
     public class BuildDefinition : BuildDefinitionReference
     {
+        [JsonConverter(typeof(BuildProcessConverter))]
         public BuildProcess Process { get; set; }
+    }
+
+    /// <summary>
+    /// A process of type 2 is a YAML pipeline, any other a designer (classic) one.
+    /// </summary>
+    internal class BuildProcessConverter : JsonConverter<BuildProcess>
+    {
+        public override BuildProcess ReadJson(JsonReader reader, Type objectType, BuildProcess existingValue, bool hasExistingValue, JsonSerializer serializer)
+        {
+            if (reader.TokenType == JsonToken.Null) return null;
+            var json = JObject.Load(reader);
+            return (int?)json["type"] == 2 ? json.ToObject<YamlProcess>() : json.ToObject<BuildProcess>();
+        }
+
+        public override void WriteJson(JsonWriter writer, BuildProcess value, JsonSerializer serializer) => JToken.FromObject(value).WriteTo(writer);
+    }
+
+    public class BuildHttpClient : VssHttpClientBase
+    {
+        public BuildHttpClient(VssConnection connection) : base(connection, "build")
+        {
+        }
+
+        public Task<List<BuildDefinition>> GetFullDefinitionsAsync(Guid project) => GetListAsync<BuildDefinition>($"{project}/_apis/build/definitions?includeAllProperties=true");
     }
 }
 
 namespace Microsoft.VisualStudio.Services.ReleaseManagement.WebApi
 {
+    public class ReleaseHttpClient : VssHttpClientBase
+    {
+        public ReleaseHttpClient(VssConnection connection) : base(connection, "release")
+        {
+        }
+
+        public Task<List<ReleaseDefinition>> GetReleaseDefinitionsAsync(Guid project) => GetListAsync<ReleaseDefinition>($"{project}/_apis/release/definitions");
+    }
+
     public class ReleaseDefinition
     {
         public int Id { get; set; }

@@ -113,7 +113,10 @@ public static class ServiceHarness
 
     public static string RunService(Func<string, bool> until)
     {
-        var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Velribex.DevOps.Service.dll")) { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+        // The service's own build output, with its own dependencies (tests/RainyDay.Tests/bin/<configuration>/net10.0 here).
+        var configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent!.Name;
+        var service = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../Velribex.DevOps.Service/bin", configuration, "net10.0/Velribex.DevOps.Service.dll"));
+        var start = new ProcessStartInfo("dotnet", service) { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
         start.Environment["XDG_DATA_HOME"] = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
         var output = new StringBuilder();
         using var process = Process.Start(start)!;

@@ -44,9 +44,10 @@ public class ServiceTests
             await organisations.AddAsync(new Organisation { Name = "Contoso", Url = "http://127.0.0.1:1/contoso", PAT = "pat", Enabled = true, BackupStartTime = DateTime.Now.AddDays(-1), BackupRepos = true });
         }
 
-        var output = ServiceHarness.RunService($"v{RainyDayVariables.Version} - Heartbeat", "crit:");
+        // The service runs until its "not licensed" mail has arrived and been logged.
+        var output = ServiceHarness.RunService(o => o.Contains($"v{RainyDayVariables.Version} - Heartbeat") && smtp.Mail.Contains("is not licensed")
+            && QueryAsync(c => c.Notifications.AnyAsync()).GetAwaiter().GetResult());
         Assert.Contains("Product is not licenced", output);
-        smtp.WaitForMail("is not licensed");
 
         Assert.Contains(await QueryAsync(c => c.EventLog.ToListAsync()), x => x.LogType == LogEntryType.Critical && x.Description.Contains("InvalidSerialNo"));
         Assert.Contains(await QueryAsync(c => c.EventLog.ToListAsync()), x => x.LogType == LogEntryType.Information && x.Description.Contains("Heartbeat"));

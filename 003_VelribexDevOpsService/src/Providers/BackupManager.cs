@@ -150,9 +150,8 @@ public class BackupManager : IBackupManager
     /// <exception cref="Exception">Thrown when the backup is not found.</exception>
     public async Task UpdateStatisticsAsync(int backupId)
     {
-        // Projects and Feeds are not included in this query; the counts below rely on those
-        // collections being populated by other means.
-        var backup = await _dataContext.Context.Backups.FirstOrDefaultAsync(x => x.Id.Equals(backupId));
+        // Projects and Feeds are written through other contexts, so they are loaded here.
+        var backup = await _dataContext.Context.Backups.Include(x => x.Projects).Include(x => x.Feeds).FirstOrDefaultAsync(x => x.Id.Equals(backupId));
         if (backup == null)
         {
             throw new Exception($"Backup not found: {backupId}");

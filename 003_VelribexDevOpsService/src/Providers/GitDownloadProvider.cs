@@ -40,7 +40,7 @@ namespace Velribex.DevOps.Service.Providers
                 // Clones without checkout because the tag is checked out explicitly afterwards.
                 var cloneOptions = new CloneOptions
                 {
-                    CredentialsProvider = credHandler,
+                    FetchOptions = { CredentialsProvider = credHandler },
                     Checkout = false
                 };
 
@@ -82,7 +82,7 @@ namespace Velribex.DevOps.Service.Providers
 
                         var activeOptions = new CloneOptions
                         {
-                            CredentialsProvider = credHandler,
+                            FetchOptions = { CredentialsProvider = credHandler },
                             BranchName = defaultBranchName
                         };
 
@@ -160,7 +160,7 @@ namespace Velribex.DevOps.Service.Providers
 
                         var bOnlyOptions = new CloneOptions
                         {
-                            CredentialsProvider = credHandler,
+                            FetchOptions = { CredentialsProvider = credHandler },
                             BranchName = defaultBranchOnlyName
                         };
 
@@ -190,7 +190,7 @@ namespace Velribex.DevOps.Service.Providers
                             var baseNamePath = Path.Combine(Path.Combine(outputLocation, "branches"), branchName);
                             var cloneOptions = new CloneOptions
                             {
-                                CredentialsProvider = credHandler,
+                                FetchOptions = { CredentialsProvider = credHandler },
                                 BranchName = branchName
                             };
 

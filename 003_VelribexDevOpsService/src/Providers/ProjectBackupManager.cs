@@ -109,9 +109,10 @@ public class ProjectBackupManager : IProjectBackupManager, IDisposable
     /// <param name="projectBackupId">The project backup id.</param>
     public async Task UpdateStatisticsAsync(int projectBackupId)
     {
-        // Feeds, Repositories and WorkItems are not included here; the counts depend on those
-        // collections being loaded by other means.
+        // Feeds, Repositories and WorkItems are written through other contexts, so they are
+        // loaded here.
         var entry = await _dataContext.Context.ProjectBackups
+                       .Include(x => x.Feeds).Include(x => x.Repositories).Include(x => x.WorkItems)
                        .FirstOrDefaultAsync(x => x.Id.Equals(projectBackupId));
         if (entry == null)
         {

@@ -115,9 +115,8 @@ class ProjectRepositoryBackupManager : IProjectRepositoryBackupManager, IDisposa
     /// <param name="projectBackupId">The repository backup id.</param>
     public async Task UpdateStatisticsAsync(int projectBackupId)
     {
-        // Branches are not included in this query; the count is taken from whatever that
-        // collection holds.
-        var entry = await _dataContext.Context.RepoBackups.FirstOrDefaultAsync(x => x.Id.Equals(projectBackupId));
+        // Branches are loaded with the entry, so the count is that of the stored branches.
+        var entry = await _dataContext.Context.RepoBackups.Include(x => x.Branches).FirstOrDefaultAsync(x => x.Id.Equals(projectBackupId));
         if (entry == null)
         {
             throw new Exception($"Project backup not found: {projectBackupId}");

@@ -122,6 +122,7 @@ namespace Velribex.DevOps.Service.Providers
             var workItem = await _dataContext
                 .Context
                 .WorkItemBackups
+                .Include(x => x.Attachments)
                 .FirstOrDefaultAsync(x => x.Id.Equals(projectBackupId));
 
             if (workItem is null)
@@ -129,8 +130,7 @@ namespace Velribex.DevOps.Service.Providers
                 throw new Exception($"Project work item backup not found: {projectBackupId}");
             }
 
-            // Reads the Attachments collection as already loaded on the entity; the query here
-            // does not include it.
+            // The attachments are written through other contexts and loaded by the query above.
             workItem.AttachmentsCount = workItem.Attachments.Count;
 
             _dataContext.Context.WorkItemBackups.Update(workItem);

@@ -136,7 +136,7 @@ namespace Velribex.DevOps.Service.Providers.BackupProviders
 
         public async Task UpdateStatisticsAsync(int feedBackupId)
         {
-            var entry = await _dataContext.Context.FeedBackups.FirstOrDefaultAsync(x => x.Id.Equals(feedBackupId));
+            var entry = await _dataContext.Context.FeedBackups.Include(x => x.Artifacts).FirstOrDefaultAsync(x => x.Id.Equals(feedBackupId));
             if (entry == null)
             {
                 throw new Exception($"Feed backup not found: {feedBackupId}");

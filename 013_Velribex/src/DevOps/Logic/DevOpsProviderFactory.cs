@@ -17,7 +17,7 @@ namespace Velribex.DevOps.Logic
             switch (organisation.OrganisationType)
             {
                 case Core.Enums.OrganisationType.AzureDevOps:
-                case Core.Enums.OrganisationType.AzureDevOpsServer:
+                case Core.Enums.OrganisationType.DevOpsServer:
                     {
                         result = new AzureDevOpsProvider(organisation);
                         break;

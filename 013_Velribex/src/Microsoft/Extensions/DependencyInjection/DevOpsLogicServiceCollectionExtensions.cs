@@ -38,6 +38,7 @@ namespace Microsoft.Extensions.DependencyInjection
             services.AddScoped<ILicenceHelper, LicenceHelper>();
             services.AddScoped<INotificationHelper, NotificationHelper>();
             services.AddScoped<ISyncOrganisationTask, SyncOrganisationTask>();
+            services.AddScoped<IDevOpsProviderFactory, DevOpsProviderFactory>();
             return services;
         }
     }
