@@ -101,7 +101,7 @@ public partial class App : System.Windows.Application
         UI.InvokeOnUIThread(() =>
         {
             var mw = System.Windows.Application.Current.Windows.OfType<MetroWindow>().First();
-            var wnd = new MessageWindow(title, message, confirm: true);
+            var wnd = new MessageWindow(title, message, isConfirmation: true);
             wnd.Owner = mw;
             var result = wnd.ShowDialog();
             tcs.SetResult(result.Value);

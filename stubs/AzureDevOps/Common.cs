@@ -1,20 +1,21 @@
 // Replacement for Microsoft.VisualStudio.Services.Common (not served by any registry): the
-// dictionary helper the program uses.
+// collection helper the program uses.
 using System.Collections.Generic;
 
 namespace Microsoft.VisualStudio.Services.Common
 {
-    public static class DictionaryExtensions
+    public static class CollectionExtensions
     {
         /// <summary>
-        /// Adds or replaces each of the source's entries in the target.
+        /// Adds each of the values to the collection, entries to a dictionary among them.
         /// </summary>
-        public static void AddRange<TKey, TValue>(this IDictionary<TKey, TValue> target, IEnumerable<KeyValuePair<TKey, TValue>> source)
+        public static TCollection AddRange<T, TCollection>(this TCollection collection, IEnumerable<T> values) where TCollection : ICollection<T>
         {
-            foreach (var pair in source)
+            foreach (var value in values)
             {
-                target[pair.Key] = pair.Value;
+                collection.Add(value);
             }
+            return collection;
         }
     }
 }

@@ -1,7 +1,6 @@
 using Velribex.DevOps.Local;
 using Velribex.DevOps.Logic;
 using Velribex.DevOps.Logic.Contracts;
-using Velribex.DevOps.Logic.Helpers;
 using System;
 using System.Security;
 using System.Threading.Tasks;

@@ -198,17 +198,17 @@ namespace Console.ViewModels
                     if (!Registered)
                         return false;
 
-                    // Limits by edition: Starter stays enabled while fewer than 2 organisations
-                    // exist, Professional while fewer than 5, Enterprise while fewer than 1. Any
+                    // Limits by edition: Standard stays enabled while fewer than 2 organisations
+                    // exist, Professional while fewer than 5, Free while fewer than 1. Any
                     // edition not listed falls to the default and is never limited. If the list
                     // has not been loaded yet, Count is null and the lifted comparison returns
                     // false, so the command stays disabled.
                     switch (_licenceEditon)
                     {
-                        case ProductEdition.Enterprise: return _organisations?.Count < 1;
-                        case ProductEdition.Starter: return _organisations?.Count < 2;
+                        case ProductEdition.Free: return _organisations?.Count < 1;
+                        case ProductEdition.Standard: return _organisations?.Count < 2;
                         case ProductEdition.Professional: return _organisations?.Count < 5;
-                        case ProductEdition.Unlicenced: return false;
+                        case ProductEdition.Invalid: return false;
                         default: return true;
                     }
                 });
@@ -302,7 +302,7 @@ namespace Console.ViewModels
                                 // Any failure while reloading is treated as unlicensed. That
                                 // disables the add and import commands.
                                 Registered = false;
-                                _licenceEditon = ProductEdition.Unlicenced;
+                                _licenceEditon = ProductEdition.Invalid;
                             }
                         }
                     };
@@ -501,10 +501,10 @@ namespace Console.ViewModels
                     // the same change in the other.
                     switch (_licenceEditon)
                     {
-                        case ProductEdition.Enterprise: return _organisations?.Count < 1;
-                        case ProductEdition.Starter: return _organisations?.Count < 2;
+                        case ProductEdition.Free: return _organisations?.Count < 1;
+                        case ProductEdition.Standard: return _organisations?.Count < 2;
                         case ProductEdition.Professional: return _organisations?.Count < 5;
-                        case ProductEdition.Unlicenced: return false;
+                        case ProductEdition.Invalid: return false;
                         default: return true;
                     }
                 });
@@ -575,10 +575,10 @@ namespace Console.ViewModels
                 {
                     LicenceCheckResult result = await licenceHelper.ValidateRegistrationAsync();
 
-                    // Any result other than OK resets the edition to Unlicenced and the licensee
+                    // Any result other than Valid resets the edition to Invalid and the licensee
                     // to empty. This keeps EditionText and the command limits consistent with
                     // Registered.
-                    if (result.Valid == ValidationResult.OK)
+                    if (result.Valid == ValidationResult.Valid)
                     {
                         Registered = true;
 
@@ -589,7 +589,7 @@ namespace Console.ViewModels
                     {
                         Registered = false;
 
-                        _licenceEditon = ProductEdition.Unlicenced;
+                        _licenceEditon = ProductEdition.Invalid;
                         _licenceeName = string.Empty;
                     }
 

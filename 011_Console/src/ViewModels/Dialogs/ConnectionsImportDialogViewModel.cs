@@ -252,7 +252,7 @@ namespace Console.ViewModels.Dialogs
 
                             try
                             {
-                                var organisation = new Organisation
+                                var organisation = new Velribex.DevOps.Entities.Organisation
                                 {
                                     Name = connectionName,
                                     Enabled = true,
@@ -295,7 +295,7 @@ namespace Console.ViewModels.Dialogs
                     if (_importables is null || _importables.Count == 0) return false;
 
                     //if the licence required but is not available, return false
-                    if (_licenceEdition == ProductEdition.ActivationPending || _licenceEdition == ProductEdition.Trial) return false;
+                    if (_licenceEdition == ProductEdition.Unregistered || _licenceEdition == ProductEdition.Invalid) return false;
 
                     //no restrictions
                     if (availableSpaces == -1) return true;

@@ -74,11 +74,11 @@ namespace Console.ViewModels.Organisation
             {
                 string backedUpValue = string.Empty;
 
-                if (Status == BackupStatus.Never)
+                if (Status == BackupStatus.NeverBackedUp)
                 {
                     backedUpValue = "Never backed up";
                 }
-                else if (Status == BackupStatus.Backup || !LastBackedUp.HasValue)
+                else if (Status == BackupStatus.InProgress || !LastBackedUp.HasValue)
                 {
                     backedUpValue = "In Progress";
                 }
@@ -100,7 +100,7 @@ namespace Console.ViewModels.Organisation
         public OrganisationMenuItem()
         {
             // New items start as never backed up, with no last-backup time.
-            Status = BackupStatus.Never;
+            Status = BackupStatus.NeverBackedUp;
         }
     }
 }

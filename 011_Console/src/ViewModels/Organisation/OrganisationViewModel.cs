@@ -170,7 +170,7 @@ public class OrganisationViewModel : ViewModel
     }
 
     public OrganisationType OrganisationType =>
-        _currentOrganisation != null ? _currentOrganisation.OrganisationType : OrganisationType.DevOpsHosted;
+        _currentOrganisation != null ? _currentOrganisation.OrganisationType : OrganisationType.AzureDevOps;
 
     public string OrganisationTypeTooltip
     {
@@ -178,7 +178,7 @@ public class OrganisationViewModel : ViewModel
         {
             switch (OrganisationType)
             {
-                case OrganisationType.DevOpsHosted:
+                case OrganisationType.AzureDevOps:
                     return "Azure DevOps (Hosted)";
                 case OrganisationType.DevOpsServer:
                     return "Azure DevOps Server (On-Premise)";
@@ -641,8 +641,8 @@ public class OrganisationViewModel : ViewModel
         {
             _currentOrganisation!.StorageMode = value;
             //If the zip mode is selected and selected git mode is the cache one - change this back to standard.
-            if (value == StorageMode.Zip && SelectedBranchMode == GitBranchMode.Cache)
-                SelectedBranchMode = GitBranchMode.Standard;
+            if (value == StorageMode.Zip && SelectedBranchMode == GitBranchMode.Checkout_All_Branches)
+                SelectedBranchMode = GitBranchMode.Store_Branches_In_A_Seperate_Folder;
             NotifyPropertiesChanged(nameof(SelectedStorageMode));
             // The visible branch-mode choice, and the branch mode itself, can change with the
             // storage mode.
@@ -756,7 +756,7 @@ public class OrganisationViewModel : ViewModel
             var messagePrefix = string.Empty;
             switch (OrganisationType)
             {
-                case OrganisationType.DevOpsHosted:
+                case OrganisationType.AzureDevOps:
                     messagePrefix = "Updating from Azure DevOps Services";
                     break;
                 case OrganisationType.DevOpsServer:
@@ -999,22 +999,22 @@ public class OrganisationViewModel : ViewModel
     {
         //Check for editing limits
         if (SelectedExcludedRepo == null ||
-            _licenceEditon == ProductEdition.Unset ||
-            _licenceEditon is ProductEdition.Trial) return false;
-        if (_licenceEditon == ProductEdition.Lifetime) return true;
-        // Limits count only the included repositories of the selected project. Unset and Trial
-        // never allow including, and Lifetime has no limit. Solo stops at 5: with 5 already
-        // included, 5 < 5 is false. Enterprise stops at 20, and BasicOrg allows one. A null list
-        // compares as false, which disables the command.
+            _licenceEditon == ProductEdition.Unregistered ||
+            _licenceEditon is ProductEdition.Invalid) return false;
+        if (_licenceEditon == ProductEdition.Enterprise) return true;
+        // Limits count only the included repositories of the selected project. Unregistered and
+        // Invalid never allow including, and Enterprise has no limit. Standard stops at 5: with 5
+        // already included, 5 < 5 is false. Professional stops at 20, and Free allows one. A null
+        // list compares as false, which disables the command.
         switch (_licenceEditon)
         {
-            case ProductEdition.Lifetime:
-                return true;
-            case ProductEdition.Solo:
-                return IncludedRepositories?.Count < 5;
             case ProductEdition.Enterprise:
+                return true;
+            case ProductEdition.Standard:
+                return IncludedRepositories?.Count < 5;
+            case ProductEdition.Professional:
                 return IncludedRepositories?.Count < 20;
-            case ProductEdition.BasicOrg:
+            case ProductEdition.Free:
                 return IncludedRepositories?.Count < 1;
             default:
                 return false;
@@ -1047,7 +1047,7 @@ public class OrganisationViewModel : ViewModel
                 throw new Exception("You must select an available feed");
             string feedUrl;
             // Only NuGet feeds are supported. Any other type ends in the error handler.
-            if (SelectedFeedType == ArtifactFeedType.NuGet)
+            if (SelectedFeedType == ArtifactFeedType.Nuget)
                 feedUrl = SelectedAvailableFeed.GetNuGetUrl(CurrentOrganisation!);
             else
                 throw new Exception("Unepxected Package Type");
@@ -1189,9 +1189,9 @@ public class OrganisationViewModel : ViewModel
         StorageModes = EnumUtils.ToOptions<StorageMode>();
         BranchBackupModes = EnumUtils.ToOptions<GitBranchMode>();
         ZipBranchBackupModes =
-            EnumUtils.ToOptions<GitBranchMode>(GitBranchMode.Cache); //Removes the option for git cache backup
+            EnumUtils.ToOptions<GitBranchMode>(GitBranchMode.Checkout_All_Branches); //Removes the option for git cache backup
         FeedTypes = EnumUtils.ToOptions<ArtifactFeedType>();
-        SelectedFeedType = ArtifactFeedType.NuGet;
+        SelectedFeedType = ArtifactFeedType.Nuget;
         ActionMenu = BuildActionMenu();
         Frequency = 10;
     }
@@ -1252,9 +1252,9 @@ public class OrganisationViewModel : ViewModel
             using (var licenceHelper = ServiceHost.GetRequiredService<ILicenceHelper>())
             {
                 var edition = await licenceHelper.GetEditionAsync();
-                // Trial is treated like Unset, which disables including repositories and hides the
-                // hourly schedule.
-                if (edition != ProductEdition.Unset && edition != ProductEdition.Trial)
+                // Invalid is treated like Unregistered, which disables including repositories and
+                // hides the hourly schedule.
+                if (edition != ProductEdition.Unregistered && edition != ProductEdition.Invalid)
                 {
                     _registered = true;
                     _licenceEditon = edition;
@@ -1262,7 +1262,7 @@ public class OrganisationViewModel : ViewModel
                 else
                 {
                     _registered = false;
-                    _licenceEditon = ProductEdition.Unset;
+                    _licenceEditon = ProductEdition.Unregistered;
                 }
             }
 
@@ -1453,9 +1453,9 @@ public class OrganisationViewModel : ViewModel
             new ComboEnumOption<BackupScheduleType>
                 { DisplayName = "Month(s)", Value = BackupScheduleType.Monthly }
         };
-        // Hourly is inserted first only for Enterprise and Lifetime, giving Hour, Day, Week,
+        // Hourly is inserted first only for Professional and Enterprise, giving Hour, Day, Week,
         // Month. Other editions get Day, Week, Month.
-        if (_licenceEditon == ProductEdition.Enterprise || _licenceEditon == ProductEdition.Lifetime)
+        if (_licenceEditon == ProductEdition.Professional || _licenceEditon == ProductEdition.Enterprise)
             tempScheduleTypes.Insert(0,
                 new ComboEnumOption<BackupScheduleType>
                     { DisplayName = "Hour(s)", Value = BackupScheduleType.Hourly });

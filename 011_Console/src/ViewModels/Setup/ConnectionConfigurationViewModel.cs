@@ -178,7 +178,7 @@ namespace Console.ViewModels.Setup
             {
                 // The match is a case-insensitive substring, so "(LocalDB)\MSSQLLocalDB" and
                 // "myLocalDbHost" both show the warning.
-                if (SelectedConnectionType == ConnectionType.SqlServer && !string.IsNullOrWhiteSpace(Server) && Server.Contains("localdb", StringComparison.OrdinalIgnoreCase))
+                if (SelectedConnectionType == ConnectionType.Microsoft_Sql_Server && !string.IsNullOrWhiteSpace(Server) && Server.Contains("localdb", StringComparison.OrdinalIgnoreCase))
                     return true;
 
                 return false;
@@ -404,7 +404,7 @@ namespace Console.ViewModels.Setup
             {
                 if (!string.IsNullOrWhiteSpace(Server))
                 {
-                    if (SelectedConnectionType == ConnectionType.SqlServer)
+                    if (SelectedConnectionType == ConnectionType.Microsoft_Sql_Server)
                     {
                         if (Server.StartsWith("localhost", StringComparison.OrdinalIgnoreCase))
                             return false;

@@ -1,0 +1,10 @@
+namespace Console.Enums;
+
+/// <summary>
+/// The actions of an organisation's action menu.
+/// </summary>
+public enum OrgAction
+{
+    QueueBackup,
+    ForceFullWorkItemBackup
+}
