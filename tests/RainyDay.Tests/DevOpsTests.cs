@@ -16,12 +16,6 @@ namespace RainyDay.Tests;
 [Collection("Service")]
 public class DevOpsTests
 {
-    private static async Task<T> QueryAsync<T>(Func<IDataContext, Task<T>> query)
-    {
-        using var factory = ServiceHost.GetRequiredService<IDataContextFactory>();
-        return await query(factory.Context);
-    }
-
     /// <summary>
     /// The service's host on a new SQLite database with preview features on, and the stand-in
     /// server's organisation added as the console adds it, with every backup option set.
@@ -74,21 +68,21 @@ public class DevOpsTests
         var organisation = await AddOrganisationAsync(data);
 
         Assert.Empty(await SyncAsync(organisation));
-        Assert.Equal(new[] { "Alpha", "Beta" }, await QueryAsync(c => c.Projects.OrderBy(x => x.Name).Select(x => x.Name).ToListAsync()));
-        Assert.Equal(new[] { "app", "tools" }, await QueryAsync(c => c.Repositories.OrderBy(x => x.Name).Select(x => x.Name).ToListAsync()));
-        Assert.Equal(new[] { "develop", "main" }, await QueryAsync(c => c.Branches.Where(x => x.Repository.Name == "app").OrderBy(x => x.Name).Select(x => x.Name).ToListAsync()));
-        Assert.Equal(new[] { "Bug", "Task" }, await QueryAsync(c => c.WorkItemTypes.OrderBy(x => x.Name).Select(x => x.Name).ToListAsync()));
-        Assert.Equal(new[] { "alpha-feed", "shared" }, await QueryAsync(c => c.AvailableFeeds.OrderBy(x => x.Name).Select(x => x.Name).ToListAsync()));
-        Assert.Equal(new[] { "ci - (Build Yaml)", "deploy - (Release)", "legacy - (Build Classic)" }, (await QueryAsync(c => c.Pipelines.ToListAsync())).Select(x => x.DisplayName).Order());
-        Assert.Equal("Alpha.wiki", (await QueryAsync(c => c.Wikis.SingleAsync())).Name);
+        Assert.Equal(new[] { "Alpha", "Beta" }, await ServiceHarness.QueryAsync(c => c.Projects.OrderBy(x => x.Name).Select(x => x.Name).ToListAsync()));
+        Assert.Equal(new[] { "app", "tools" }, await ServiceHarness.QueryAsync(c => c.Repositories.OrderBy(x => x.Name).Select(x => x.Name).ToListAsync()));
+        Assert.Equal(new[] { "develop", "main" }, await ServiceHarness.QueryAsync(c => c.Branches.Where(x => x.Repository.Name == "app").OrderBy(x => x.Name).Select(x => x.Name).ToListAsync()));
+        Assert.Equal(new[] { "Bug", "Task" }, await ServiceHarness.QueryAsync(c => c.WorkItemTypes.OrderBy(x => x.Name).Select(x => x.Name).ToListAsync()));
+        Assert.Equal(new[] { "alpha-feed", "shared" }, await ServiceHarness.QueryAsync(c => c.AvailableFeeds.OrderBy(x => x.Name).Select(x => x.Name).ToListAsync()));
+        Assert.Equal(new[] { "ci - (Build Yaml)", "deploy - (Release)", "legacy - (Build Classic)" }, (await ServiceHarness.QueryAsync(c => c.Pipelines.ToListAsync())).Select(x => x.DisplayName).Order());
+        Assert.Equal("Alpha.wiki", (await ServiceHarness.QueryAsync(c => c.Wikis.SingleAsync())).Name);
 
         Directory.Delete(Path.Combine(data.Folder, "projects/Beta/repos/tools.git"), true);
         File.WriteAllText(Path.Combine(data.Folder, "denied"), "wit");
         var errors = await SyncAsync(organisation);
-        Assert.Equal(new[] { "app" }, await QueryAsync(c => c.Repositories.Select(x => x.Name).ToListAsync()));
+        Assert.Equal(new[] { "app" }, await ServiceHarness.QueryAsync(c => c.Repositories.Select(x => x.Name).ToListAsync()));
         // One denied area skips the rest of that area and leaves the stored types as they were.
         Assert.Equal(new[] { "Work Items for project: Alpha - Permission Denied - Work Items - Read" }, errors);
-        Assert.Equal(2, await QueryAsync(c => c.WorkItemTypes.CountAsync()));
+        Assert.Equal(2, await ServiceHarness.QueryAsync(c => c.WorkItemTypes.CountAsync()));
 
         using (var organisations = ServiceHost.GetRequiredService<IOrganisationRepository>())
         {
@@ -99,7 +93,7 @@ public class DevOpsTests
         errors = await SyncAsync(organisation);
         Assert.Contains(errors, x => x.StartsWith("401"));
         Assert.Contains("No projects were found", errors);
-        Assert.Equal(2, await QueryAsync(c => c.Projects.CountAsync()));
+        Assert.Equal(2, await ServiceHarness.QueryAsync(c => c.Projects.CountAsync()));
     }
 
     [Fact]
@@ -128,14 +122,14 @@ public class DevOpsTests
         Assert.True(File.Exists(Path.Combine(folder, "Artifacts/shared/Shared.Pkg.1.0.0.nupkg")));
         Assert.Equal("alpha package", File.ReadAllText(Path.Combine(folder, "Projects/Alpha/Artifacts/alpha-feed/Alpha.Lib.1.0.0.nupkg")));
 
-        var backup = await QueryAsync(c => c.Backups.Include(x => x.Projects).Include(x => x.Feeds).SingleAsync(x => x.Id == backupId));
+        var backup = await ServiceHarness.QueryAsync(c => c.Backups.Include(x => x.Projects).Include(x => x.Feeds).SingleAsync(x => x.Id == backupId));
         Assert.Equal(BackupStatus.Completed, backup.Status);
         Assert.Equal((2, 2, 4, 1, 3), (backup.ProjectCount, backup.RepoCount, backup.BranchCount, backup.WorkItemsCount, backup.ArtifactCount));
         Assert.All(backup.Projects, x => Assert.Equal(BackupStatus.Completed, x.Status));
         Assert.All(backup.Feeds, x => Assert.Equal(BackupStatus.Completed, x.Status));
-        Assert.All(await QueryAsync(c => c.RepoBranchBackups.ToListAsync()), x => Assert.Equal(BackupStatus.Completed, x.Status));
-        Assert.Equal(BackupStatus.Completed, (await QueryAsync(c => c.WorkItemAttachmentBackups.SingleAsync())).Status);
-        Assert.Equal(BackupStatus.Completed, (await QueryAsync(c => c.Organisations.SingleAsync())).BackupStatus);
+        Assert.All(await ServiceHarness.QueryAsync(c => c.RepoBranchBackups.ToListAsync()), x => Assert.Equal(BackupStatus.Completed, x.Status));
+        Assert.Equal(BackupStatus.Completed, (await ServiceHarness.QueryAsync(c => c.WorkItemAttachmentBackups.SingleAsync())).Status);
+        Assert.Equal(BackupStatus.Completed, (await ServiceHarness.QueryAsync(c => c.Organisations.SingleAsync())).BackupStatus);
     }
 
     [Theory]

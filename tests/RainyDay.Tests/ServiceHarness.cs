@@ -64,6 +64,15 @@ public static class ServiceHarness
         return port;
     }
 
+    /// <summary>
+    /// Reads the database of the current settings through a context of its own.
+    /// </summary>
+    public static async Task<T> QueryAsync<T>(Func<IDataContext, Task<T>> query)
+    {
+        using var factory = Velribex.DevOps.Logic.ServiceHost.GetRequiredService<IDataContextFactory>();
+        return await query(factory.Context);
+    }
+
     public static void WaitUntil(Func<bool> condition, string what, int seconds = 60)
     {
         var end = DateTime.Now.AddSeconds(seconds);

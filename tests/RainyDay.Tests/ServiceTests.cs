@@ -14,12 +14,6 @@ namespace RainyDay.Tests;
 [Collection("Service")]
 public class ServiceTests
 {
-    private static async Task<T> QueryAsync<T>(Func<IDataContext, Task<T>> query)
-    {
-        using var factory = ServiceHost.GetRequiredService<IDataContextFactory>();
-        return await query(factory.Context);
-    }
-
     [Fact]
     public async Task Service_waits_for_settings_and_stops_on_a_missing_database()
     {
@@ -46,13 +40,13 @@ public class ServiceTests
 
         // The service runs until its "not licensed" mail has arrived and been logged.
         var output = ServiceHarness.RunService(o => o.Contains($"v{RainyDayVariables.Version} - Heartbeat") && smtp.Mail.Contains("is not licensed")
-            && QueryAsync(c => c.Notifications.AnyAsync()).GetAwaiter().GetResult());
+            && ServiceHarness.QueryAsync(c => c.Notifications.AnyAsync()).GetAwaiter().GetResult());
         Assert.Contains("Product is not licenced", output);
 
-        Assert.Contains(await QueryAsync(c => c.EventLog.ToListAsync()), x => x.LogType == LogEntryType.Critical && x.Description.Contains("InvalidSerialNo"));
-        Assert.Contains(await QueryAsync(c => c.EventLog.ToListAsync()), x => x.LogType == LogEntryType.Information && x.Description.Contains("Heartbeat"));
-        Assert.Equal(NotificationType.NotLicenced, (await QueryAsync(c => c.Notifications.SingleAsync())).Type);
-        Assert.Empty(await QueryAsync(c => c.Backups.ToListAsync()));
+        Assert.Contains(await ServiceHarness.QueryAsync(c => c.EventLog.ToListAsync()), x => x.LogType == LogEntryType.Critical && x.Description.Contains("InvalidSerialNo"));
+        Assert.Contains(await ServiceHarness.QueryAsync(c => c.EventLog.ToListAsync()), x => x.LogType == LogEntryType.Information && x.Description.Contains("Heartbeat"));
+        Assert.Equal(NotificationType.NotLicenced, (await ServiceHarness.QueryAsync(c => c.Notifications.SingleAsync())).Type);
+        Assert.Empty(await ServiceHarness.QueryAsync(c => c.Backups.ToListAsync()));
     }
 
     [Fact]
@@ -80,7 +74,7 @@ public class ServiceTests
         }
         await logger.LogEventAsync(LogEntryType.Information, "chatty");
 
-        var stored = (await QueryAsync(c => c.EventLog.ToListAsync())).Select(x => x.Description);
+        var stored = (await ServiceHarness.QueryAsync(c => c.EventLog.ToListAsync())).Select(x => x.Description);
         Assert.Equal(new[] { "chatty", "loud" }, stored.OrderBy(x => x));
     }
 
@@ -107,7 +101,7 @@ public class ServiceTests
         {
             Assert.Contains(text, smtp.Mail);
         }
-        var logged = await QueryAsync(c => c.Notifications.Select(x => x.Type).ToListAsync());
+        var logged = await ServiceHarness.QueryAsync(c => c.Notifications.Select(x => x.Type).ToListAsync());
         Assert.Equal(new[] { NotificationType.NotLicenced, NotificationType.BackupFailureWarning, NotificationType.BackupFailureWarning, NotificationType.PATExpiring, NotificationType.PATExpired, NotificationType.PATInvalid, NotificationType.SettingsTest }, logged);
     }
 }
