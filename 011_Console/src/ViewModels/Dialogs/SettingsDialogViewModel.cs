@@ -70,16 +70,7 @@ public class SettingsDialogViewModel : ViewModel
             Status = "Sending...";
             using (var notificationHelper = ServiceHost.GetRequiredService<INotificationHelper>())
             {
-                await notificationHelper.SendTestEmailAsync(new EmailSettings
-                {
-                    Server = SmtpServer,
-                    Port = SmtpPort ?? 25,
-                    UseAuthentication = SmtpUseAuthentication,
-                    Username = SmtpUsername,
-                    Password = SmtpPassword,
-                    SenderName = "RainyDay Backup Service",
-                    SenderEmailAddress = string.IsNullOrWhiteSpace(SmtpFromEmailAddress) ? _settings.AdminEmailAddress : SmtpFromEmailAddress
-                });
+                await notificationHelper.SendTestEmailAsync(_settings.ToEmailSettings());
             }
             Status = "Test e-mail sent";
             IsBusy = false;

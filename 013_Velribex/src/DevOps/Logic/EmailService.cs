@@ -114,8 +114,7 @@ namespace Velribex.DevOps.Logic
         /// </summary>
         public Task SetMessageAsync(Entities.Enums.NotificationType notificationType)
         {
-            var template = this.LoadResourceString($"Templates.{notificationType}.html").Replace("\r\n", "\n");
-            var lines = template.Split('\n', 2);
+            var lines = this.LoadResourceString($"Templates.{notificationType}.html").Split('\n', 2);
             Message = new EmailMessage { Subject = lines[0].Trim(), Text = lines.Length > 1 ? lines[1].Trim() : string.Empty };
             return Task.CompletedTask;
         }

@@ -42,28 +42,7 @@ namespace Velribex.DevOps.Logic.Repositories
                 return EmailSettings.Empty; 
             }
 
-            var email = new EmailSettings
-            {
-                Server = settings.SmtpServer, 
-                Port = settings.SmtpPort.Value, 
-                UseAuthentication = settings.SmtpUseAuthentication,
-                Username = settings.SmtpUsername, 
-                Password = settings.SmtpPassword,
-                SenderName = "RainyDay Backup Service"
-            };
-
-            // Without a from-address, the admin address becomes the sender. That fallback is not
-            // checked for blank.
-            if(!string.IsNullOrWhiteSpace(settings.SmtpFromEmailAddress))
-            {
-                email.SenderEmailAddress = settings.SmtpFromEmailAddress;
-            } 
-            else
-            {
-                email.SenderEmailAddress = settings.AdminEmailAddress; 
-            }
-
-            return email;
+            return settings.ToEmailSettings();
         }
 
         /// <summary>
