@@ -92,7 +92,9 @@ public static class Server
             if (path == null || Refs(path, kind + version).All(r => r.name != kind + version)) return Results.NotFound();
             var zip = Path.GetTempFileName();
             Git(path, "archive", "--format=zip", "-o", zip, kind + version);
-            return Results.File(File.ReadAllBytes(zip), "application/zip", $"{version}.zip");
+            var bytes = File.ReadAllBytes(zip);
+            File.Delete(zip);
+            return Results.File(bytes, "application/zip", $"{version}.zip");
         });
 
         org.MapGet("/{project:guid}/_apis/wit/workitemtypes", (HttpContext c, Guid project) => List(data.InProject(project, "workitemtypes", "*.json").Select(f =>

@@ -1,6 +1,8 @@
 // Stand-in for AppSoftware.LicenceEngine (not served by any registry): the partial-key serial
-// verifier. It checks a key's form (hex groups, with the seed and a checksum), and then refuses
-// every well-formed key as phoney, because the key byte algorithm is not part of this program.
+// verifier. It checks only a key's form: hex digits (dashes ignored) of the length that an 8-digit
+// seed, two digits for each key byte and a 4-digit checksum give. A key of another form is
+// KeyInvalid; every well-formed key is KeyPhoney, because the key byte algorithm is not part of
+// this program, so no serial ever passes.
 using System;
 using System.Linq;
 using AppSoftware.LicenceEngine.Common;
@@ -9,17 +11,8 @@ namespace AppSoftware.LicenceEngine.Common
 {
     public class KeyByteSet
     {
-        public int KeyByteNo { get; }
-        public int KeyByteA { get; }
-        public int KeyByteB { get; }
-        public int KeyByteC { get; }
-
         public KeyByteSet(int keyByteNo, int keyByteA, int keyByteB, int keyByteC)
         {
-            KeyByteNo = keyByteNo;
-            KeyByteA = keyByteA;
-            KeyByteB = keyByteB;
-            KeyByteC = keyByteC;
         }
     }
 }
@@ -30,7 +23,6 @@ namespace AppSoftware.LicenceEngine.KeyVerification
     {
         Valid,
         KeyInvalid,
-        KeyBlackListed,
         KeyPhoney
     }
 
@@ -43,10 +35,6 @@ namespace AppSoftware.LicenceEngine.KeyVerification
             if (hex.Length != 8 + 2 * totalKeyByteSets + 4 || !hex.All(Uri.IsHexDigit))
             {
                 return PkvKeyVerificationResult.KeyInvalid;
-            }
-            if (blackListedSeeds != null && blackListedSeeds.Contains(hex.Substring(0, 8), StringComparer.OrdinalIgnoreCase))
-            {
-                return PkvKeyVerificationResult.KeyBlackListed;
             }
             return PkvKeyVerificationResult.KeyPhoney;
         }

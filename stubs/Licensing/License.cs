@@ -70,8 +70,6 @@ namespace Portable.Licensing
                 .GroupBy(a => (string)a.Attribute("name"))
                 .ToDictionary(g => g.Key, g => g.First().Value));
 
-        internal string Signature => (string)_xml.Element("Signature");
-
         public static License Load(string xmlData)
         {
             return new License(XElement.Parse(xmlData));

@@ -4,9 +4,9 @@ using Microsoft.AspNetCore.Builder;
 namespace RainyDay.Tests;
 
 /// <summary>
-/// A data folder for the stand-in DevOps server: project Alpha with a repository of two branches
-/// and an annotated tag, two work item types, a work item with an attachment and a closed one, a
-/// project feed, pipelines and a wiki; project Beta with one repository; and an organisation feed
+/// A data folder for the stand-in DevOps server: project Alpha with a repository of three branches
+/// and two annotated tags (one of each named with a "/"), two work item types, a work item with an
+/// attachment and a closed one, a project feed, pipelines and a wiki; project Beta with one repository; and an organisation feed
 /// with two versions of a package. The server runs on it on a free local port.
 /// </summary>
 public sealed class DevOpsData : IAsyncDisposable
@@ -46,10 +46,12 @@ public sealed class DevOpsData : IAsyncDisposable
         if (branchAndTag)
         {
             Git(work, "tag", "-a", "v1.0", "-m", "release");
+            Git(work, "tag", "-a", "release/2.0", "-m", "release");
             Git(work, "checkout", "-q", "-b", "develop");
             File.WriteAllText(Path.Combine(work, "develop.txt"), "next");
             Git(work, "add", ".");
             Git(work, "commit", "-q", "-m", "second");
+            Git(work, "branch", "feature/login");
             Git(work, "checkout", "-q", "main");
         }
         Git(Folder, "clone", "-q", "--bare", work, Path.Combine(Folder, "projects", project, "repos", name + ".git"));

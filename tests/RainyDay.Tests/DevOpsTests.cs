@@ -70,7 +70,7 @@ public class DevOpsTests
         Assert.Empty(await SyncAsync(organisation));
         Assert.Equal(new[] { "Alpha", "Beta" }, await ServiceHarness.QueryAsync(c => c.Projects.OrderBy(x => x.Name).Select(x => x.Name).ToListAsync()));
         Assert.Equal(new[] { "app", "tools" }, await ServiceHarness.QueryAsync(c => c.Repositories.OrderBy(x => x.Name).Select(x => x.Name).ToListAsync()));
-        Assert.Equal(new[] { "develop", "main" }, await ServiceHarness.QueryAsync(c => c.Branches.Where(x => x.Repository.Name == "app").OrderBy(x => x.Name).Select(x => x.Name).ToListAsync()));
+        Assert.Equal(new[] { "develop", "feature/login", "main" }, await ServiceHarness.QueryAsync(c => c.Branches.Where(x => x.Repository.Name == "app").OrderBy(x => x.Name).Select(x => x.Name).ToListAsync()));
         Assert.Equal(new[] { "Bug", "Task" }, await ServiceHarness.QueryAsync(c => c.WorkItemTypes.OrderBy(x => x.Name).Select(x => x.Name).ToListAsync()));
         Assert.Equal(new[] { "alpha-feed", "shared" }, await ServiceHarness.QueryAsync(c => c.AvailableFeeds.OrderBy(x => x.Name).Select(x => x.Name).ToListAsync()));
         Assert.Equal(new[] { "ci - (Build Yaml)", "deploy - (Release)", "legacy - (Build Classic)" }, (await ServiceHarness.QueryAsync(c => c.Pipelines.ToListAsync())).Select(x => x.DisplayName).Order());
@@ -111,6 +111,8 @@ public class DevOpsTests
         using (var main = ZipFile.OpenRead(Directory.GetFiles(repo, "main_*.zip").Single()))
             Assert.DoesNotContain(main.Entries, x => x.FullName == "develop.txt");
         Assert.Single(Directory.GetFiles(Path.Combine(repo, "tags"), "v1.0_*.zip"));
+        Assert.Single(Directory.GetFiles(Path.Combine(repo, "feature"), "login_*.zip"));
+        Assert.Single(Directory.GetFiles(Path.Combine(repo, "tags/release"), "2.0_*.zip"));
         Assert.Single(Directory.GetFiles(Path.Combine(folder, "Projects/Beta/Repos/tools"), "main_*.zip"));
 
         var workItem = Path.Combine(folder, "Projects/Alpha/WorkItems/1");
@@ -124,12 +126,15 @@ public class DevOpsTests
 
         var backup = await ServiceHarness.QueryAsync(c => c.Backups.Include(x => x.Projects).Include(x => x.Feeds).SingleAsync(x => x.Id == backupId));
         Assert.Equal(BackupStatus.Completed, backup.Status);
-        Assert.Equal((2, 2, 4, 1, 3), (backup.ProjectCount, backup.RepoCount, backup.BranchCount, backup.WorkItemsCount, backup.ArtifactCount));
+        Assert.Equal((2, 2, 6, 1, 3), (backup.ProjectCount, backup.RepoCount, backup.BranchCount, backup.WorkItemsCount, backup.ArtifactCount));
         Assert.All(backup.Projects, x => Assert.Equal(BackupStatus.Completed, x.Status));
         Assert.All(backup.Feeds, x => Assert.Equal(BackupStatus.Completed, x.Status));
         Assert.All(await ServiceHarness.QueryAsync(c => c.RepoBranchBackups.ToListAsync()), x => Assert.Equal(BackupStatus.Completed, x.Status));
         Assert.Equal(BackupStatus.Completed, (await ServiceHarness.QueryAsync(c => c.WorkItemAttachmentBackups.SingleAsync())).Status);
-        Assert.Equal(BackupStatus.Completed, (await ServiceHarness.QueryAsync(c => c.Organisations.SingleAsync())).BackupStatus);
+        var stored = await ServiceHarness.QueryAsync(c => c.Organisations.SingleAsync());
+        Assert.Equal(BackupStatus.Completed, stored.BackupStatus);
+        // The next run asks only for work items changed since this run.
+        Assert.NotNull(stored.LastWorkItemSync);
     }
 
     [Theory]

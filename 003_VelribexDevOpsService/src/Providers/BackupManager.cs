@@ -195,6 +195,9 @@ public class BackupManager : IBackupManager
     private async Task UpdateOrgStatusAsync(BackupEntry backupEntry)
     {
         var org = await _organisationRepository.FindAsync(backupEntry.OrganisationId);
+        // This context has tracked the organisation since the run started; the stored row is read
+        // again so that columns written during the run, such as LastWorkItemSync, are kept.
+        await _dataContext.Context.Organisations.Entry(org).ReloadAsync();
         org.LastBackedUp = backupEntry.EndTime;
         org.LastBackupId = backupEntry.Id;
         org.BackupStatus = backupEntry.Status;

@@ -146,7 +146,7 @@ public class TaskMaster : TaskBase, ITaskMaster
                                 pat = PATStatus.Expired;
                             }
                         }
-                        // This is called for every status, Valid included, so deciding whether a
+                        // This is called for every status, Ok included, so deciding whether a
                         // notice is due is left to TryNotifyPATExpiryAsync.
                         await notifcationHelper.TryNotifyPATExpiryAsync(pat, organisation);
                         if (pat != PATStatus.Ok)

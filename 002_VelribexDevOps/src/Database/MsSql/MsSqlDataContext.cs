@@ -41,6 +41,9 @@ public class MsSqlDataContext : BaseDataContext, IMsSqlDataContext
   protected override void OnModelCreating(ModelBuilder modelBuilder)
   {
     base.OnModelCreating(modelBuilder);
+    // Settings is a single row that is added with its own key (Settings.Default, Id 1); SQL Server
+    // refuses an explicit value for an identity column.
+    modelBuilder.Entity<Entities.Settings>().Property(x => x.Id).ValueGeneratedNever();
   }
 
   public override void EnsureConfigured()

@@ -399,6 +399,8 @@ namespace Velribex.DevOps.Service.Providers.Tasks
             }
 
             var outPutPath = CombineWithinFolder(outputPathLocation, outputFilename);
+            // A name such as "feature/login" puts the zip in a subfolder.
+            Directory.CreateDirectory(Path.GetDirectoryName(outPutPath)!);
             if (File.Exists(outPutPath)) File.Delete(outPutPath);
             Stream downloadStream;
             if (branch.IsTag)

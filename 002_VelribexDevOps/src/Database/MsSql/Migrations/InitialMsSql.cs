@@ -97,8 +97,7 @@ namespace Velribex.DevOps.Database.MsSql.Migrations
                 name: "Settings",
                 columns: table => new
                 {
-                    Id = table.Column<int>(type: "int", nullable: false)
-                        .Annotation("SqlServer:Identity", "1, 1"),
+                    Id = table.Column<int>(type: "int", nullable: false),
                     Username = table.Column<string>(type: "nvarchar(max)", nullable: true),
                     AdminPassword = table.Column<string>(type: "nvarchar(max)", nullable: true),
                     IsConfigured = table.Column<bool>(type: "bit", nullable: false),

@@ -952,10 +952,7 @@ namespace Velribex.DevOps.Database.MsSql.Migrations
             modelBuilder.Entity("Velribex.DevOps.Entities.Settings", b =>
                 {
                     b.Property<int>("Id")
-                        .ValueGeneratedOnAdd()
                         .HasColumnType("int");
-
-                    SqlServerPropertyBuilderExtensions.UseIdentityColumn(b.Property<int>("Id"));
 
                     b.Property<string>("AdminEmailAddress")
                         .IsRequired()

@@ -42,7 +42,7 @@ namespace Microsoft.TeamFoundation.Build.WebApi
         }
 
         /// <summary>
-        /// Release definitions carry no process type, so they are always recorded as BuildPipeline
+        /// Release definitions carry no process type, so they are always recorded as Classic
         /// with IsReleasePipeline set to mark them apart.
         /// </summary>
         public static ProjectPipeline ToLocal(this Microsoft.VisualStudio.Services.ReleaseManagement.WebApi.ReleaseDefinition item, IProject project)
