@@ -114,7 +114,7 @@ namespace Console
                     // Any startup failure is fatal: the message is shown and the application exits
                     // rather than leaving the splash open.
                     System.Windows.MessageBox.Show(x.Message);
-                    Application.Current.Shutdown();
+                    System.Mvvm.UI.InvokeOnUIThread(() => Application.Current.Shutdown());
                     return;
                 }
             });

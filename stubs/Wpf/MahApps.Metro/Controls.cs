@@ -21,13 +21,28 @@ namespace MahApps.Metro.Controls
     }
 
     /// <summary>
-    /// Picks a date and a time; Culture decides how they are shown.
+    /// Picks a date and a time: a date picker and, beside it, the time of day as text. Culture
+    /// decides how they are shown and read; a time that cannot be read keeps the one before.
     /// </summary>
-    public class DateTimePicker : DatePicker
+    public class DateTimePicker : StackPanel
     {
         public static readonly DependencyProperty SelectedDateTimeProperty = DependencyProperty.Register(
             nameof(SelectedDateTime), typeof(DateTime?), typeof(DateTimePicker),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((DatePicker)d).SelectedDate = (DateTime?)e.NewValue));
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((DateTimePicker)d).Show()));
+
+        private readonly DatePicker _date = new();
+        private readonly TextBox _time = new() { MinWidth = 60, Margin = new Thickness(4, 0, 0, 0), VerticalContentAlignment = VerticalAlignment.Center };
+        private bool _showing;
+        private string _shownTime;
+
+        public DateTimePicker()
+        {
+            Orientation = Orientation.Horizontal;
+            Children.Add(_date);
+            Children.Add(_time);
+            _date.SelectedDateChanged += (s, e) => Pick();
+            _time.LostFocus += (s, e) => Pick();
+        }
 
         public DateTime? SelectedDateTime
         {
@@ -41,11 +56,21 @@ namespace MahApps.Metro.Controls
             set => Language = XmlLanguage.GetLanguage(value.IetfLanguageTag);
         }
 
-        protected override void OnSelectedDateChanged(SelectionChangedEventArgs e)
+        private void Show()
         {
-            base.OnSelectedDateChanged(e);
-            if (SelectedDate.HasValue && SelectedDate.Value.Date != SelectedDateTime?.Date)
-                SelectedDateTime = SelectedDate.Value.Date + (SelectedDateTime?.TimeOfDay ?? TimeSpan.Zero);
+            _showing = true;
+            _date.SelectedDate = SelectedDateTime?.Date;
+            _time.Text = _shownTime = SelectedDateTime?.ToString("t", Culture) ?? string.Empty;
+            _showing = false;
+        }
+
+        private void Pick()
+        {
+            if (_showing || _date.SelectedDate is not { } date) return;
+            // The time is read only when it was edited, so the seconds it does not show are kept.
+            var time = _time.Text != _shownTime && DateTime.TryParse(_time.Text, Culture, DateTimeStyles.NoCurrentDateDefault, out var read) ? read.TimeOfDay : SelectedDateTime?.TimeOfDay ?? TimeSpan.Zero;
+            if (date.Date + time != SelectedDateTime) SelectedDateTime = date.Date + time;
+            else Show();
         }
     }
 }

@@ -30,7 +30,7 @@ namespace System.Mvvm
             set
             {
                 _isBusy = value;
-                NotifyPropertyChanged(nameof(IsBusy));
+                NotifyPropertyChanged(nameof(IsBusy), false);
                 OnIsBusyChanged?.Invoke(this, value);
             }
         }
@@ -38,26 +38,30 @@ namespace System.Mvvm
         public bool IsLoaded { get; set; }
 
         /// <summary>
-        /// Set by a change notified as a data change, cleared by the owner once saved.
+        /// Set by a change notified as a data change (a plain NotifyPropertyChanged), cleared by the
+        /// owner once saved.
         /// </summary>
         public bool DataHasChanged { get; set; }
 
         public bool HasErrors => _errors.Count > 0;
 
-        public void NotifyPropertyChanged(string name) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+        public void NotifyPropertyChanged(string name) => NotifyPropertyChanged(name, true);
 
         public void NotifyPropertyChanged(string name, bool dataChanged)
         {
             if (dataChanged) DataHasChanged = true;
-            NotifyPropertyChanged(name);
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         }
 
+        /// <summary>
+        /// Refreshes the named bindings without marking a data change.
+        /// </summary>
         public void NotifyPropertiesChanged(params string[] names)
         {
-            foreach (var name in names) NotifyPropertyChanged(name);
+            foreach (var name in names) NotifyPropertyChanged(name, false);
         }
 
-        public void NotifyAllPropertiesDidChange() => NotifyPropertyChanged(string.Empty);
+        public void NotifyAllPropertiesDidChange() => NotifyPropertyChanged(string.Empty, false);
 
         public void NotifyOnComplete(bool result) => OnComplete?.Invoke(this, result);
 
@@ -119,9 +123,11 @@ namespace System.Mvvm
     {
         public static void InvokeOnUIThread(Action action) => Application.Current.Dispatcher.Invoke(action);
 
-        public static Task<bool> ShowConfirmationDialogAsync(string title, string message) => Services.Get<IWPFPlatformUIProvider>().ShowConfirmAsync(title, message);
+        // Alerts and confirmations open windows, so they are shown on the UI thread whichever
+        // thread asks for them.
+        public static Task<bool> ShowConfirmationDialogAsync(string title, string message) => Application.Current.Dispatcher.InvokeAsync(() => Services.Get<IWPFPlatformUIProvider>().ShowConfirmAsync(title, message)).Task.Unwrap();
 
-        public static Task ShowAlertAsync(string title, string message) => Services.Get<IWPFPlatformUIProvider>().ShowAlertAsync(title, message);
+        public static Task ShowAlertAsync(string title, string message) => Application.Current.Dispatcher.InvokeAsync(() => Services.Get<IWPFPlatformUIProvider>().ShowAlertAsync(title, message)).Task.Unwrap();
     }
 
     /// <summary>

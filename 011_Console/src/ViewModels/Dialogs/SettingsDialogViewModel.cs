@@ -20,14 +20,14 @@ public class SettingsDialogViewModel : ViewModel
     private Settings _settings = new Settings();
     private string? _status;
 
-    public string SmtpServer { get => _settings.SmtpServer; set => _settings.SmtpServer = value; }
-    public int? SmtpPort { get => _settings.SmtpPort; set => _settings.SmtpPort = value; }
-    public bool SmtpUseAuthentication { get => _settings.SmtpUseAuthentication; set => _settings.SmtpUseAuthentication = value; }
-    public string SmtpUsername { get => _settings.SmtpUsername; set => _settings.SmtpUsername = value; }
-    public string SmtpPassword { get => _settings.SmtpPassword; set => _settings.SmtpPassword = value; }
-    public string SmtpFromEmailAddress { get => _settings.SmtpFromEmailAddress; set => _settings.SmtpFromEmailAddress = value; }
-    public LoggingLevel SelectedLoggingLevel { get => _settings.LoggingLevel; set => _settings.LoggingLevel = value; }
-    public bool EnablePreviewFeatures { get => _settings.EnablePreviwFeatures; set => _settings.EnablePreviwFeatures = value; }
+    public string SmtpServer { get => _settings.SmtpServer; set { _settings.SmtpServer = value; NotifyPropertyChanged(nameof(SmtpServer)); } }
+    public int? SmtpPort { get => _settings.SmtpPort; set { _settings.SmtpPort = value; NotifyPropertyChanged(nameof(SmtpPort)); } }
+    public bool SmtpUseAuthentication { get => _settings.SmtpUseAuthentication; set { _settings.SmtpUseAuthentication = value; NotifyPropertyChanged(nameof(SmtpUseAuthentication)); } }
+    public string SmtpUsername { get => _settings.SmtpUsername; set { _settings.SmtpUsername = value; NotifyPropertyChanged(nameof(SmtpUsername)); } }
+    public string SmtpPassword { get => _settings.SmtpPassword; set { _settings.SmtpPassword = value; NotifyPropertyChanged(nameof(SmtpPassword)); } }
+    public string SmtpFromEmailAddress { get => _settings.SmtpFromEmailAddress; set { _settings.SmtpFromEmailAddress = value; NotifyPropertyChanged(nameof(SmtpFromEmailAddress)); } }
+    public LoggingLevel SelectedLoggingLevel { get => _settings.LoggingLevel; set { _settings.LoggingLevel = value; NotifyPropertyChanged(nameof(SelectedLoggingLevel)); } }
+    public bool EnablePreviewFeatures { get => _settings.EnablePreviwFeatures; set { _settings.EnablePreviwFeatures = value; NotifyPropertyChanged(nameof(EnablePreviewFeatures)); } }
     public List<ComboEnumOption<LoggingLevel>> LoggingLevels { get; } = EnumUtils.ToOptions<LoggingLevel>();
 
     public string? Status
