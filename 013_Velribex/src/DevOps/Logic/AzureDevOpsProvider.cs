@@ -200,7 +200,7 @@ namespace Velribex.DevOps.Logic
         {
             var builds = await CallAsync("Build", "Read", () => _connection.GetClient<BuildHttpClient>().GetFullDefinitionsAsync(project.RemoteId));
             var releases = await CallAsync("Release", "Read", () => _connection.GetClient<ReleaseHttpClient>().GetReleaseDefinitionsAsync(project.RemoteId));
-            return builds.Select(x => x.ToLocal(project)).Concat(releases.Select(x => x.ToLocal(project))).ToList();
+            return builds.ToLocal(project).Concat(releases.ToLocal(project)).ToList();
         }
 
         /// <summary>
