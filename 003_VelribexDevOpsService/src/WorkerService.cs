@@ -50,11 +50,11 @@ public class WorkerService : BackgroundService
         _logservice.DisableDatabase = true;
 
         // Blocks startup until a connection string exists, reloading configuration every five
-        // minutes; this wait ignores the stopping token, so shutdown is not observed here.
+        // minutes; stopping the service ends the wait.
         while (!_configurationHelper.HasConnectionString)
         {
             await _logservice.LogEventAsync(LogEntryType.Information, $"No Database credentials provided, waiting 5 minutes: {DateTime.Now}");
-            await Task.Delay(TimeSpan.FromMinutes(5));
+            await Task.Delay(TimeSpan.FromMinutes(5), stoppingToken);
             _configurationHelper.Load();
         }
         // Startup database

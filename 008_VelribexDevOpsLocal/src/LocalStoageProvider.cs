@@ -129,7 +129,7 @@ public class LocalStoageProvider : IDisposable
                     else
                     {
                         settings = LocalSettings.Empty;
-                        SaveSettings(settings);
+                        col.Upsert(settings);
                     }
                 }
             }

@@ -84,6 +84,12 @@ public class DevOpsTests
         Assert.Equal(new[] { "Work Items for project: Alpha - Permission Denied - Work Items - Read" }, errors);
         Assert.Equal(2, await ServiceHarness.QueryAsync(c => c.WorkItemTypes.CountAsync()));
 
+        // A denied repository list is reported and the rest of the sync still runs.
+        File.WriteAllText(Path.Combine(data.Folder, "denied"), "git");
+        Assert.Equal(new[] { "Repositories: Permission Denied - Code - Read" }, await SyncAsync(organisation));
+        Assert.Equal(new[] { "app" }, await ServiceHarness.QueryAsync(c => c.Repositories.Select(x => x.Name).ToListAsync()));
+        File.Delete(Path.Combine(data.Folder, "denied"));
+
         using (var organisations = ServiceHost.GetRequiredService<IOrganisationRepository>())
         {
             var stored = await organisations.FindAsync(organisation.Id);
@@ -94,6 +100,17 @@ public class DevOpsTests
         Assert.Contains(errors, x => x.StartsWith("401"));
         Assert.Contains("No projects were found", errors);
         Assert.Equal(2, await ServiceHarness.QueryAsync(c => c.Projects.CountAsync()));
+
+        // Saving an organisation under another one's name or Url is refused.
+        using (var organisations = ServiceHost.GetRequiredService<IOrganisationRepository>())
+        {
+            await organisations.AddAsync(new Organisation { Name = "Fabrikam", Url = "http://127.0.0.1:1/fabrikam", PAT = "pat" });
+            var other = await organisations.FindAsync("Fabrikam", "http://127.0.0.1:1/fabrikam");
+            other.Name = "Contoso";
+            Assert.Equal("The Name is already in use", (await Assert.ThrowsAsync<Exception>(() => organisations.UpdateAsync(other))).Message);
+            var copy = new Organisation { Name = "Northwind", Url = data.OrganisationUrl, PAT = "pat" };
+            Assert.Equal("The Url is already in use", (await Assert.ThrowsAsync<Exception>(() => organisations.UpdateAsync(copy))).Message);
+        }
     }
 
     [Fact]
@@ -135,6 +152,14 @@ public class DevOpsTests
         Assert.Equal(BackupStatus.Completed, stored.BackupStatus);
         // The next run asks only for work items changed since this run.
         Assert.NotNull(stored.LastWorkItemSync);
+
+        // Feeds that cannot be listed give one error, not one for each feed step.
+        File.WriteAllText(Path.Combine(data.Folder, "denied"), "packaging");
+        using (var task = ServiceHost.GetRequiredService<IOrganisationBackupManager>())
+        {
+            var result = await task.BackupAsync(organisation, await ServiceHost.GetRequiredService<IBackupManager>().StartBackupAsync(organisation), ProductEdition.Enterprise);
+            Assert.Single(result.Errors);
+        }
     }
 
     [Theory]

@@ -1,4 +1,7 @@
+using Microsoft.Data.SqlClient;
+using Velribex.DevOps.Core.Models;
 using Velribex.DevOps.Local;
+using Velribex.DevOps.Local.Enums;
 
 namespace RainyDay.Tests;
 
@@ -22,6 +25,15 @@ public class LocalSettingsTests
 
         reloaded.Delete();
         Assert.False(File.Exists(reloaded.FilePath));
+    }
+
+    [Fact]
+    public void A_connection_string_without_a_port_clears_the_stored_port()
+    {
+        var settings = new LocalSettings { Server = "db01", PortNumber = 1433 };
+        new SqlConnectionStringBuilder("Data Source=db02;Initial Catalog=RainyDay;User ID=sa;Password=secret").ApplyConnectionString(settings, ConnectionType.Microsoft_Sql_Server);
+        Assert.Equal(("db02", null), (settings.Server, settings.PortNumber));
+        Assert.Equal("db02", new SqlConnectionStringBuilder(settings.BuildMsSqlConnectionString()).DataSource);
     }
 
     [Theory]

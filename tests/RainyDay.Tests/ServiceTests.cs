@@ -1,10 +1,12 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Velribex.DevOps.Core.Enums;
+using Velribex.DevOps.Core.Helpers;
 using Velribex.DevOps.Core.Models;
 using Velribex.DevOps.Database;
 using Velribex.DevOps.Entities;
 using Velribex.DevOps.Entities.Enums;
+using Velribex.DevOps.Local;
 using Velribex.DevOps.Logic;
 using Velribex.DevOps.Logic.Contracts;
 using Velribex.DevOps.Service.Contracts;
@@ -56,6 +58,36 @@ public class ServiceTests
         // The second heartbeat comes 30 seconds after the refused licence.
         var output = ServiceHarness.RunService(o => o.Split("Heartbeat at").Length > 2);
         Assert.Contains("Product is not licenced", output);
+    }
+
+    [Fact]
+    public async Task Task_master_ends_its_run_without_an_output_folder()
+    {
+        await ServiceHarness.ConfigureAsync(TestDatabases.Sqlite());
+        var configuration = ServiceHost.GetRequiredService<IConfigurationHelper>();
+        configuration.Settings.OutputFolder = string.Empty;
+        configuration.Update(configuration.Settings);
+
+        var taskMaster = ServiceHost.GetRequiredService<ITaskMaster>();
+        taskMaster.Run(CancellationToken.None);
+        ServiceHarness.WaitUntil(() => !taskMaster.IsRunning, "the run to end", 10);
+        Assert.Contains(await ServiceHarness.QueryAsync(c => c.EventLog.ToListAsync()), x => x.Description == "Output Folder has not been set");
+    }
+
+    [Fact]
+    public async Task Admin_password_is_stored_salted_and_validated()
+    {
+        await ServiceHarness.ConfigureAsync(TestDatabases.Sqlite());
+        using var settingsRepository = ServiceHost.GetRequiredService<ISettingsRepository>();
+        var settings = await settingsRepository.FindAsync();
+        Assert.NotEqual(HashHelper.CalculateMD5Hash("secret"), settings.AdminPassword);
+        Assert.True(await settingsRepository.ValidateCredentialsAsync("admin", "secret"));
+        Assert.False(await settingsRepository.ValidateCredentialsAsync("admin", "wrong"));
+
+        // A password stored by an earlier version still signs in.
+        settings.AdminPassword = HashHelper.CalculateMD5Hash("older");
+        await settingsRepository.AddOrUpdateAsync(settings);
+        Assert.True(await settingsRepository.ValidateCredentialsAsync("admin", "older"));
     }
 
     [Fact]

@@ -49,7 +49,7 @@ public class TaskMaster : TaskBase, ITaskMaster
         {
             var configHelper = ServiceHost.GetRequiredService<IConfigurationHelper>();
             // A failed Load is ignored, so the OutputFolder check below is what stops the run when
-            // settings are unavailable.
+            // settings are unavailable; a stopped run clears the flag so the next loop can start one.
             try
             {
                 configHelper.Load();
@@ -62,6 +62,7 @@ public class TaskMaster : TaskBase, ITaskMaster
             if (string.IsNullOrEmpty(configHelper.Settings.OutputFolder))
             {
                 await Logger.LogEventAsync(LogEntryType.Error, "Output Folder has not been set");
+                _isRunning = false;
                 return;
             }
             // The folder is created on demand; a creation error is logged and ends this run before
@@ -75,6 +76,7 @@ public class TaskMaster : TaskBase, ITaskMaster
                 catch (Exception ex)
                 {
                     await Logger.LogEventAsync(LogEntryType.Error, $"Error occurred creating Ouput folder: {ex.ToFullErrorString()}");
+                    _isRunning = false;
                     return;
                 }
             }

@@ -48,6 +48,7 @@ public static class LocalSettingsExtensions
     else
     {
       settings.Server = server;
+      settings.PortNumber = null;
     }
 
     settings.ConnectionType = connectionType;

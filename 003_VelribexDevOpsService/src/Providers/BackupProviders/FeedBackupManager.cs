@@ -126,9 +126,17 @@ namespace Velribex.DevOps.Service.Providers.BackupProviders
             };
 
             _dataContext.Context.FeedBackups.Add(entry);
-            // Unlike the organisation overload, a failed save here leaves the entry in the
-            // context.
-            await _dataContext.Context.SaveChangesAsync();
+            try
+            {
+                await _dataContext.Context.SaveChangesAsync();
+            }
+            catch (Exception)
+            {
+                // As in the organisation overload, the failed insert is detached from the shared
+                // context.
+                _dataContext.Context.FeedBackups.Remove(entry);
+                throw;
+            }
 
             return entry.Id;
 

@@ -141,7 +141,9 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                         }
                     }
 
-                    if (devOpsProvider.EnableArtifacts && organisation.BackupArtifacts)
+                    // The feeds are null when artifacts are off or their fetch failed, which is
+                    // already reported above.
+                    if (remoteFeeds != null)
                     {
                         try
                         {
@@ -235,10 +237,8 @@ namespace Velribex.DevOps.Service.Providers.Tasks
 
             
 
-            // This branch checks only the organisation flag and not
-            // devOpsProvider.EnableArtifacts. The feed argument is non-null only when both flags
-            // were true at the fetch above.
-            if (organisation.BackupArtifacts)
+            // The feeds are non-null only when both flags were true and the fetch above succeeded.
+            if (remoteFeeds != null)
             {
                 try
                 {
@@ -384,10 +384,9 @@ namespace Velribex.DevOps.Service.Providers.Tasks
             }
             else
             {
-                // Non-snapshot names carry a timestamp, so each run keeps a new archive. "hhmmss"
-                // is a 12-hour clock, so runs twelve hours apart on the same day produce the same
-                // name. Snapshot mode reuses "<branch>.zip" and overwrites it.
-                outputFilename = $"{branch.Name}_{currentDateTime:yyMMdd}_{currentDateTime:hhmmss}.zip";
+                // Non-snapshot names carry a timestamp on the 24-hour clock, so each run keeps a
+                // new archive. Snapshot mode reuses "<branch>.zip" and overwrites it.
+                outputFilename = $"{branch.Name}_{currentDateTime:yyMMdd}_{currentDateTime:HHmmss}.zip";
             }           
             var outputPathLocation = outputLocation;
             // Tags go into a "tags" subfolder so a tag and a branch with the same name do not
@@ -414,7 +413,8 @@ namespace Velribex.DevOps.Service.Providers.Tasks
             // FileMode.Create truncates any file the provider call may already have written at
             // this path before copying the stream in.
             using var fs = new FileStream(outPutPath, FileMode.Create);
-            await downloadStream.CopyToAsync(fs);
+            using (downloadStream)
+                await downloadStream.CopyToAsync(fs);
         }
 
         private async Task<TaskResult> BackupOrgFeedsAsync(IDevOpsProvider devOps, IEnumerable<AvailableFeed> remoteFeeds, Organisation organisation, string orgFolder, int backupId)
@@ -495,9 +495,9 @@ namespace Velribex.DevOps.Service.Providers.Tasks
 
                 string artifactLocation = Path.Combine(projectFolder, "Artifacts");
                 if (!Directory.Exists(artifactLocation)) Directory.CreateDirectory(artifactLocation);
-                // The result of this call is discarded. Per-feed errors from BackupNuGetFeedsAsync
-                // do not reach the caller from the project path, unlike the organisation path.
-                await BackupNuGetFeedsAsync(devOps, nugetFeeds, artifactLocation, backupId);
+                var backupResult = await BackupNuGetFeedsAsync(devOps, nugetFeeds, artifactLocation, backupId);
+                if (!backupResult.Success)
+                    result.AddErrors(backupResult.Errors);
             }
             catch (Exception ex)
             {
@@ -710,7 +710,7 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                                     string msg = $"Error downloading attachment {attachment.RemoteId} for work item {agileItem.Id} \n\n";
                                     msg += "Error Details:\n";
                                     msg += ex.ToFullErrorString();
-                                    await _workItemsBackupManager.FailBackupAsync(attachmentbackupItemId, BackupStatus.Failed, msg);
+                                    await _itemAttachmentsBackupManager.FailBackupAsync(attachmentbackupItemId, BackupStatus.Failed, msg);
                                     // Rethrowing makes one failed attachment fail the whole work
                                     // item. The remaining attachments of that item are not
                                     // attempted.
@@ -726,7 +726,7 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                         string msg = $"Error backing up work item id: {agileItem.Id} for project: " +
                             $"\n\n Error Details: \n {ex.ToFullErrorString()}";
                         await _workItemsBackupManager.FailBackupAsync(workItemBackupId, BackupStatus.Failed, msg);
-                        result.AddError(msg);
+                        errors.Add(msg);
                     }
                 }, maxDegreeOfParallelism: 10, scheduler: TaskScheduler.FromCurrentSynchronizationContext());
                 if (errors.Any())

@@ -30,9 +30,9 @@ namespace Velribex.DevOps.Entities
                     return $"{protocol}{components["name"]}/{proj}_packaging/{feed.Name}{query}";
 
                 case OrganisationType.DevOpsServer:
-                    // Self-hosted servers serve feeds under the organisation URL itself, so a
-                    // trailing slash there would produce a double slash.
-                    string url = organisation.Url;
+                    // Self-hosted servers serve feeds under the organisation URL itself, without
+                    // its trailing slash.
+                    string url = organisation.Url.TrimEnd('/');
                     string query2 = "/nuget/v3/index.json";
                     string proj2 = string.Empty;
                     if (!string.IsNullOrWhiteSpace(feed.ProjectName))

@@ -162,7 +162,7 @@ namespace Velribex.DevOps.Logic
 
         /// <summary>
         /// The settings argument is not read here; the values come from constants, the assembly
-        /// version and the local clock.
+        /// version and the clock, in UTC as the "R" format's GMT suffix says.
         /// </summary>
         private Dictionary<string, string> BuildSystemDictionary(Settings settings)
         {
@@ -170,7 +170,7 @@ namespace Velribex.DevOps.Logic
             {
                 { PlaceHolders.System.ProductName, "RainyDay Backup Service" },
                 { PlaceHolders.System.ProductVersion, RainyDayVariables.Version.ToString(2) },
-                { PlaceHolders.System.DateStamp, DateTime.Now.ToString("R",CultureInfo.CurrentCulture) }
+                { PlaceHolders.System.DateStamp, DateTime.UtcNow.ToString("R",CultureInfo.CurrentCulture) }
             };
 
             return valueSet;

@@ -91,14 +91,13 @@ namespace Velribex.DevOps.Logic.Repositories
         }
        
         /// <summary>
-        /// A duplicate Url here returns silently instead of throwing. The lookup matches on Url
-        /// alone, not on organisation.
+        /// A duplicate Url within the organisation returns silently instead of throwing.
         /// </summary>
         public async Task AddAsync(AvailableFeed feed)
         {
            var organisation = await _organisationRepository.FindAsync(feed.OrganisationId);
 
-            var existing = await DataContext.AvailableFeeds.FirstOrDefaultAsync(x => x.Url.Equals(feed.Url));
+            var existing = await DataContext.AvailableFeeds.FirstOrDefaultAsync(x => x.Url.Equals(feed.Url) && x.OrganisationId.Equals(feed.OrganisationId));
 
             if (existing != null)
             {

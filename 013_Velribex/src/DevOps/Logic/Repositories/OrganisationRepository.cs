@@ -138,15 +138,14 @@ namespace Velribex.DevOps.Logic.Repositories
         public async Task<int> UpdateAsync(Organisation organisation)
         {
             var existingId = await DataContext.Organisations.Select(x => x.Id).FirstOrDefaultAsync(x => x.Equals(organisation.Id));
-            // A name or Url match on another organisation makes the update throw before anything
-            // is attached.
-            var existingOrg = await FindAsync(organisation.Name, organisation.Url, true, true);
+            // A name or Url match on another organisation makes the update, or the add, throw
+            // before anything is attached.
+            var existingOrg = await DataContext.Organisations.AsNoTracking().FirstOrDefaultAsync(x => x.Id != organisation.Id && (x.Url.Equals(organisation.Url) || x.Name.Equals(organisation.Name)));
+            if (existingOrg != null)
+                FindDuplicationError(existingOrg, organisation);
 
             if (existingId != default)
             {
-
-                if (existingOrg != null)
-                    FindDuplicationError(existingOrg, organisation);
 
 
                 DataContext.Organisations.Attach(organisation);

@@ -147,7 +147,7 @@ class SettingsRepository : RepositoryBase, ISettingsRepository
         }
 
         settings.Username = username;
-        settings.AdminPassword = HashHelper.CalculateMD5Hash(password);
+        settings.AdminPassword = HashHelper.CalculatePasswordHash(password);
         settings.AdminEmailAddress = emailAddress;
         settings.IsConfigured= true;
         
@@ -179,7 +179,7 @@ class SettingsRepository : RepositoryBase, ISettingsRepository
             throw new Exception("System is not configured properly");
         }
 
-        settings.AdminPassword = HashHelper.CalculateMD5Hash(password);
+        settings.AdminPassword = HashHelper.CalculatePasswordHash(password);
         settings.IsConfigured = true;
         await DataContext.SaveChangesAsync();
     }
@@ -190,9 +190,7 @@ class SettingsRepository : RepositoryBase, ISettingsRepository
 
         if (settings == null) return false;
 
-        var hash = HashHelper.CalculateMD5Hash(password);
-
-        return string.Equals(settings.Username, username) && string.Equals(settings.AdminPassword, hash);
+        return string.Equals(settings.Username, username) && HashHelper.VerifyPasswordHash(password, settings.AdminPassword);
     }
 
     public async Task UpdateVersionNumberAsync()

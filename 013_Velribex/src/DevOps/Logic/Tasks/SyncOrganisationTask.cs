@@ -123,15 +123,23 @@ namespace Velribex.DevOps.Logic.Tasks
                     var pos = 1;
 
                     statusUpdateHandler?.Invoke("Updating project repositories...");
-                    var localRepos = await devOpsProvider.FindGitRepostitoriesAsync(projects);
+                    IEnumerable<Repository> localRepos = new List<Repository>();
+                    try
+                    {
+                        localRepos = await devOpsProvider.FindGitRepostitoriesAsync(projects);
 
-                    // Deferred LINQ; it is enumerated inside CleanUpAsync over the same repo list
-                    // that was just saved.
-                    var liveIds = localRepos.Select(x => x.RemoteId);
-                    await _repoRepository.AddUpdateReposAsync(localRepos);
-                    // Cleanup runs after the add or update, so repos still live are saved before
-                    // those missing from liveIds are removed.
-                    await _repoRepository.CleanUpAsync(organisation, liveIds);
+                        // Deferred LINQ; it is enumerated inside CleanUpAsync over the same repo list
+                        // that was just saved.
+                        var liveIds = localRepos.Select(x => x.RemoteId);
+                        await _repoRepository.AddUpdateReposAsync(localRepos);
+                        // Cleanup runs after the add or update, so repos still live are saved before
+                        // those missing from liveIds are removed.
+                        await _repoRepository.CleanUpAsync(organisation, liveIds);
+                    }
+                    catch (Exception ex)
+                    {
+                        errors.Add($"Repositories: {ex.Message}");
+                    }
 
                     statusUpdateHandler?.Invoke("Updating repository branches...");
                     var skipRepos = !devOpsProvider.EnableRepos;

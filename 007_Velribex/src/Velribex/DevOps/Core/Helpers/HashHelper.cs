@@ -24,5 +24,29 @@ namespace Velribex.DevOps.Core.Helpers
             }
             return sb.ToString();
         }
+
+        /// <summary>
+        /// A salted PBKDF2 (SHA-256) hash for a password, as "salt:hash" in Base64.
+        /// </summary>
+        public static string CalculatePasswordHash(string password)
+        {
+            byte[] salt = RandomNumberGenerator.GetBytes(16);
+            byte[] hash = Rfc2898DeriveBytes.Pbkdf2(password, salt, 100000, HashAlgorithmName.SHA256, 32);
+            return Convert.ToBase64String(salt) + ":" + Convert.ToBase64String(hash);
+        }
+
+        /// <summary>
+        /// Checks a password against a CalculatePasswordHash value, or against the unsalted MD5
+        /// hash that earlier versions stored.
+        /// </summary>
+        public static bool VerifyPasswordHash(string password, string storedHash)
+        {
+            var parts = storedHash?.Split(':');
+            if (parts == null || parts.Length != 2)
+                return string.Equals(storedHash, CalculateMD5Hash(password));
+
+            byte[] hash = Rfc2898DeriveBytes.Pbkdf2(password, Convert.FromBase64String(parts[0]), 100000, HashAlgorithmName.SHA256, 32);
+            return CryptographicOperations.FixedTimeEquals(hash, Convert.FromBase64String(parts[1]));
+        }
     }
 }

@@ -18,9 +18,9 @@ namespace Microsoft.TeamFoundation.SourceControl.WebApi
         {
             var results = new Branch();
             results.RepositoryId = repositoryId;
-            // Only the "refs/tags/" prefix is stripped, so a branch ref such as "refs/heads/main"
-            // keeps its full name.
-            results.Name = repoBranch.Name.Replace("refs/tags/", string.Empty);           
+            // The "refs/tags/" and "refs/heads/" prefixes are stripped, so names match those from
+            // the branch stats.
+            results.Name = repoBranch.Name.Replace("refs/tags/", string.Empty).Replace("refs/heads/", string.Empty);           
             results.IsTag = isTag;
             results.Url = repoBranch.Url;
             // An annotated tag peels to the commit it points at; lightweight tags and branches
