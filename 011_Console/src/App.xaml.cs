@@ -44,8 +44,8 @@ public partial class App : System.Windows.Application
 
 
     /// <summary>
-    /// As async void, this returns at the first await. The StartupUri window can open before the
-    /// host has started and the configuration is loaded.
+    /// As async void, this returns at the first await, and the StartupUri window opens then; the
+    /// configuration and the language are set before it, since the window reads them.
     /// </summary>
     protected override async void OnStartup(StartupEventArgs e)
     {
@@ -66,18 +66,18 @@ public partial class App : System.Windows.Application
         platformUIProvider.ShowAlertOverideFunction = ShowAlertWindow;
         platformUIProvider.ShowConfirmOverideFunction = ShowConfirmationDialog;
 
-        await ServiceHost.Host.StartAsync();
-
         var config = ServiceHost.GetRequiredService<IConfigurationHelper>();
         config.Load();
 
         // Bindings format dates and numbers with FrameworkElement.Language, which otherwise
-        // defaults to en-US. OverrideMetadata can only run once per type.
+        // defaults to en-US. OverrideMetadata can only run once per type, and before any element
+        // exists.
         FrameworkElement.LanguageProperty.OverrideMetadata(
              typeof(FrameworkElement),
              new FrameworkPropertyMetadata(
                  XmlLanguage.GetLanguage(System.Globalization.CultureInfo.CurrentCulture.IetfLanguageTag)));
-       
+
+        await ServiceHost.Host.StartAsync();
     }
 
     public static async Task ShowAlertWindow(string title, string message)
@@ -110,12 +110,13 @@ public partial class App : System.Windows.Application
         return tcs.Task;
     }
 
-    protected override async void OnExit(ExitEventArgs e)
+    protected override void OnExit(ExitEventArgs e)
     {
         using (ServiceHost.Host)
         {
-            // Waits up to five seconds for hosted services to stop, then disposes the host.
-            await ServiceHost.Host.StopAsync(TimeSpan.FromSeconds(5));
+            // Waits up to five seconds for hosted services to stop, then disposes the host, before
+            // the process exits.
+            Task.Run(() => ServiceHost.Host.StopAsync(TimeSpan.FromSeconds(5))).GetAwaiter().GetResult();
         }
     }
     #endregion

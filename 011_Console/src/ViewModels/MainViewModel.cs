@@ -475,13 +475,13 @@ namespace Console.ViewModels
 
                                 await ReloadAsync();
 
-                                // Selects the first organisation after an import. First() throws
-                                // if the reloaded list is empty, and the exception is not caught
-                                // by the outer catch, because this handler runs after the command
-                                // has already returned.
-                                var toSelect = Organisations.First();
+                                // Selects the first organisation after an import, when the reload
+                                // found any. This handler runs after the command has returned, so
+                                // the outer catch does not cover it.
+                                var toSelect = Organisations?.FirstOrDefault();
 
-                                SelectedIndex = Organisations.IndexOf(toSelect);
+                                if (toSelect != null)
+                                    SelectedIndex = Organisations.IndexOf(toSelect);
                             }
                         };
                         importDialog.OnClosed += handler;
@@ -697,10 +697,10 @@ namespace Console.ViewModels
                 var obj = data[0];
 
                 // Organisations may still be null if this message arrives before the first load
-                // finishes.
+                // finishes; nothing is updated then.
                 if (obj is Velribex.DevOps.Entities.Organisation firstORg)
                 {
-                    var menu = Organisations.FirstOrDefault(x => x.OrganisationId.Equals(firstORg.Id));
+                    var menu = Organisations?.FirstOrDefault(x => x.OrganisationId.Equals(firstORg.Id));
 
                     if (menu != null)
                     {

@@ -202,15 +202,17 @@ namespace Console.ViewModels.Dialogs
 
                 var backup = await backupRepo.FindAsync(_id);
 
-                // The feed query runs on a pool thread and shares backupRepo, whose using scope
-                // ends when LoadAsync returns, possibly before the query finishes; errors are
-                // reported from inside because nothing awaits this task.
+                // The feed query runs on a pool thread with a repository of its own, since the
+                // scope above ends when LoadAsync returns; errors are reported from inside because
+                // nothing awaits this task.
                 _ = Task.Run(async () =>
                 {
                     try
                     {
                         LoadingOrgFeeds = true;
-                        var orgFeeds = await backupRepo.FindOrganisastionFeedsAsync(_id);
+                        using var feedScope = ServiceHost.Scope;
+                        using var feedRepo = ServiceHost.GetRequiredService<IBackupRepository>(feedScope);
+                        var orgFeeds = await feedRepo.FindOrganisastionFeedsAsync(_id);
                         OrganistionFeeds = orgFeeds;
                         LoadingOrgFeeds = false;
                     }
@@ -252,14 +254,15 @@ namespace Console.ViewModels.Dialogs
 
                 var project = await backupRepo.FindProjectDetails(SelectedProjectId);
 
-                // Like the organisation feeds, this runs unawaited against a repository whose
-                // scope is disposed when the method returns.
+                // Like the organisation feeds, this runs unawaited with a repository of its own.
                 _ = Task.Run(async () =>
                 {
                     try
                     {
                         LoadingProjectFeeds = true;
-                        var projectFeeds = await backupRepo.FindProjectFeedsAsync(SelectedProjectId);
+                        using var feedScope = ServiceHost.Scope;
+                        using var feedRepo = ServiceHost.GetRequiredService<IBackupRepository>(feedScope);
+                        var projectFeeds = await feedRepo.FindProjectFeedsAsync(SelectedProjectId);
                         ProjectFeeds = projectFeeds;
                         LoadingProjectFeeds = false;
                     }

@@ -208,7 +208,7 @@ namespace Console.ViewModels.Dialogs
 
                             if (existing is not null)
                             {
-                                if (existing.Name.Equals(connection.Name, StringComparison.OrdinalIgnoreCase))
+                                if (existing.Name.Equals(connectionName, StringComparison.OrdinalIgnoreCase))
                                 {
                                     Log += "Skipped, Name = " + connection.Name + " is already in use" + Environment.NewLine;
                                     continue;

@@ -62,9 +62,8 @@ namespace Console.ViewModels.Organisation
             set
             {
                 _backupStatus = value;
-                // Only Status raises change; LastBackedStringValue reads Status but gets no
-                // notification, so bindings to it are not refreshed here.
-                NotifyPropertyChanged(nameof(Status));
+                // LastBackedStringValue reads Status, so it is refreshed with it.
+                NotifyPropertiesChanged(nameof(Status), nameof(LastBackedStringValue));
             }
         }
         public DateTime? LastBackedUp { get; set; }

@@ -151,8 +151,8 @@ public class OrganisationViewModel : ViewModel
             if (_currentOrganisation != value)
             {
                 _currentOrganisation = value;
-                NotifyAllPropertiesDidChange();
                 _editingOrgNam = false;
+                NotifyAllPropertiesDidChange();
             }
         }
     }
@@ -448,7 +448,7 @@ public class OrganisationViewModel : ViewModel
             // a pipeline from another project.
             _selectedIncludedPipeline = null;
             _selectedExcludedPipeline = null;
-            NotifyPropertiesChanged(nameof(IncludedPipelines), nameof(ExcludedPipelines));
+            NotifyPropertiesChanged(nameof(SelectedPipelineProject), nameof(IncludedPipelines), nameof(ExcludedPipelines));
         }
     }
 
@@ -1244,6 +1244,7 @@ public class OrganisationViewModel : ViewModel
 
             SelectedProject = null;
             SelectedWorkItemProject = null;
+            SelectedPipelineProject = null;
             SelectedExcludedWiki = null;
             SelectedIncludedWiki = null;
             SelectedExcludedPipeline = null;

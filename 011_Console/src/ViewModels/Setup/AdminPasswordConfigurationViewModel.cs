@@ -79,7 +79,7 @@ namespace Console.ViewModels.Setup
             set
             {
                 _adminAddressConfirm = value;
-                NotifyPropertyChanged(nameof(AdminEmailAddress));
+                NotifyPropertyChanged(nameof(AdminEmailAddressConfirm));
                 ValidateForm();
             }
         }

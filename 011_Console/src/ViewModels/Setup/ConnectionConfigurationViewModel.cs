@@ -354,7 +354,9 @@ namespace Console.ViewModels.Setup
                                         await dataConnection.EnsureDatabaseConfiguredAsync();
                                         ConnectionStatusMessage = string.Empty;
                                         _databaseExists = true;
-                                        _wizardControl.UpdateButtonVisibility(WizardButtonVisibility.Disable, WizardButtons.Next);
+                                        // A new database has no admin user yet, so Next leads to
+                                        // the admin page.
+                                        _wizardControl.UpdateButtonVisibility(WizardButtonVisibility.Enable, WizardButtons.Next);
 
                                         NotifyPropertiesChanged(nameof(TestCommand), nameof(CreateCommand), nameof(ShowConnectionStatusMessage));
 
