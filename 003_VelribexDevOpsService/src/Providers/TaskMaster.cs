@@ -193,10 +193,9 @@ public class TaskMaster : TaskBase, ITaskMaster
                         var notifcationMsg = "The backup for connection: '" + organisation.Name + "' did not complete" + Environment.NewLine;
                         notifcationMsg += "Error details: \n\n";
                         notifcationMsg += ex.ToFullErrorString() + Environment.NewLine;
-                        // NextBackup is read after UpdateBackupTimeAsync has run; the message
-                        // assumes it holds a value, and if it is null, reading .Value throws
-                        // inside this catch.
-                        notifcationMsg += $"The next attempt will be at: {organisation.NextBackup.Value.ToString("hh:mm:ss dddd d MMMM yyyy")}";
+                        // NextBackup is read after UpdateBackupTimeAsync has run; a forced run
+                        // leaves it unset when none was planned, and the time is then left blank.
+                        notifcationMsg += $"The next attempt will be at: {organisation.NextBackup?.ToString("hh:mm:ss dddd d MMMM yyyy")}";
 
                         await ServiceHost.GetRequiredService<INotificationHelper>().NotifyBackupFailureAsync(notifcationMsg);
                     }

@@ -124,8 +124,8 @@ namespace Velribex.DevOps.Logic.Repositories
         }
 
         /// <summary>
-        /// Adds feeds one at a time, each with its own save. Feeds whose Url is already stored are
-        /// skipped, and no stored row is changed or removed.
+        /// Adds feeds one at a time, each with its own save. Feeds whose Url is already stored for
+        /// their organisation are skipped, and no stored row is changed or removed.
         /// </summary>
         public async Task UpdateAvailableFeedAsync(IEnumerable<AvailableFeed> feeds)
         {
