@@ -31,8 +31,7 @@ namespace Velribex.DevOps.Core.Helpers
         public static string CalculatePasswordHash(string password)
         {
             byte[] salt = RandomNumberGenerator.GetBytes(16);
-            byte[] hash = Rfc2898DeriveBytes.Pbkdf2(password, salt, 100000, HashAlgorithmName.SHA256, 32);
-            return Convert.ToBase64String(salt) + ":" + Convert.ToBase64String(hash);
+            return Convert.ToBase64String(salt) + ":" + Convert.ToBase64String(DerivePasswordHash(password, salt));
         }
 
         /// <summary>
@@ -45,8 +44,11 @@ namespace Velribex.DevOps.Core.Helpers
             if (parts == null || parts.Length != 2)
                 return string.Equals(storedHash, CalculateMD5Hash(password));
 
-            byte[] hash = Rfc2898DeriveBytes.Pbkdf2(password, Convert.FromBase64String(parts[0]), 100000, HashAlgorithmName.SHA256, 32);
+            byte[] hash = DerivePasswordHash(password, Convert.FromBase64String(parts[0]));
             return CryptographicOperations.FixedTimeEquals(hash, Convert.FromBase64String(parts[1]));
         }
+
+        private static byte[] DerivePasswordHash(string password, byte[] salt) =>
+            Rfc2898DeriveBytes.Pbkdf2(password, salt, 100000, HashAlgorithmName.SHA256, 32);
     }
 }
