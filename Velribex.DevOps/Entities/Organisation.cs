@@ -85,8 +85,7 @@ namespace Velribex.DevOps.Entities
                 // Never synced means a sync is always needed.
                 if (LastSynced == null) return true;
 
-                // Since is an extension not shown here; sync again once more than 60 minutes have
-                // passed.
+                // Sync again once more than 60 minutes have passed.
                 return ((DateTime)LastSynced).Since().TotalMinutes > 60;
             }
         }
@@ -115,9 +114,6 @@ namespace Velribex.DevOps.Entities
             BackupSchedule = BackupScheduleType.Daily;
             BackupTimespan = 1;
             AvailableFeeds = new List<AvailableFeed> { };
-            // Feeds is assigned twice in this constructor; the second empty list replaces the
-            // first.
-            Feeds = new List<ArtifactFeed> { };
             BackupRepos = true;
             BackupWorkItems = true;
             BackupArtifacts = true;
