@@ -30,7 +30,7 @@ namespace Velribex.DevOps.Service.Contracts
         /// <summary>
         /// Ends an organisation backup with the given status and a reason describing the failure.
         /// </summary>
-        Task FailBackupAsync(int backupId, BackupStatus failed, string reason);
+        Task FailBackupAsync(int backupId, BackupStatus status, string reason);
 
         /// <summary>
         /// Update the statistics of an organisation backup.

@@ -18,7 +18,7 @@ namespace Velribex.DevOps.Service.Contracts
         /// Start a backupfeed artifact.
         /// </summary>
         /// <returns>Backup Id.</returns>
-        Task<int> StartBackupAsync(PackageVersion packageVersion, Package package, string fileName, int feedBackupEntry);
+        Task<int> StartBackupAsync(PackageVersion packageVersion, Package package, string fileName, int feedBackupId);
 
         /// <summary>
         /// Complete a backup file.

@@ -30,19 +30,18 @@ namespace Velribex.DevOps.Service.Contracts
         /// <summary>
         /// Complete an project feed backup.
         /// </summary>
-        /// <param name="projectBackupId">project backup Id.</param>
-        Task CompleteBackupAsync(int projectBackupId);
+        /// <param name="feedBackupId">Feed backup Id.</param>
+        Task CompleteBackupAsync(int feedBackupId);
 
         /// <summary>
-        /// The parameter is a feed backup Id despite its name, as the implementation looks up feed
-        /// backups.
+        /// Ends a feed backup with the given status and reason.
         /// </summary>
-        Task FailBackupAsync(int projectBackupId, BackupStatus status, string reason);
+        Task FailBackupAsync(int feedBackupId, BackupStatus status, string reason);
 
         /// <summary>
         /// Update the statistics of a feed backup.
         /// </summary>
-        /// <param name="projectBackupId">Feed backup Id.</param>
-        Task UpdateStatisticsAsync(int projectBackupId);
+        /// <param name="feedBackupId">Feed backup Id.</param>
+        Task UpdateStatisticsAsync(int feedBackupId);
     }
 }

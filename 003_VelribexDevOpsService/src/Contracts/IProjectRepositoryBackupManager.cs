@@ -24,28 +24,28 @@ namespace Velribex.DevOps.Service.Contracts
         /// <summary>
         /// Complete a project repo backup.
         /// </summary>
-        /// <param name="projectBackupId">project repo backup Id.</param>
-        Task CompleteBackupAsync(int projectBackupId);
+        /// <param name="repoBackupId">project repo backup Id.</param>
+        Task CompleteBackupAsync(int repoBackupId);
 
         /// <summary>
         /// Update repo backup with a message.
         /// </summary>
-        /// <param name="projectBackupId"></param>
+        /// <param name="repoBackupId"></param>
         /// <param name="reason"></param>
         /// <returns></returns>
-        Task UpdateBackupAsync(int projectBackupId, string reason);
+        Task UpdateBackupAsync(int repoBackupId, string reason);
 
         /// <summary>
         /// Ends a repository backup with the given status and reason.
         /// </summary>
-        Task FailBackupAsync(int projectBackupId, BackupStatus status, string reason);
+        Task FailBackupAsync(int repoBackupId, BackupStatus status, string reason);
 
 
         /// <summary>
         /// Update the statistics of a project repo backup.
         /// </summary>
-        /// <param name="projectBackupId"></param>
+        /// <param name="repoBackupId"></param>
 
-        Task UpdateStatisticsAsync(int projectBackupId);
+        Task UpdateStatisticsAsync(int repoBackupId);
     }
 }

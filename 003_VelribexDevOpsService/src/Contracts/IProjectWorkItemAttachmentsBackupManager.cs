@@ -25,20 +25,20 @@ namespace Velribex.DevOps.Service.Contracts
         /// <summary>
         /// Complete a work item attachment backup.
         /// </summary>
-        /// <param name="workItemBackupId">Work item attachment backup Id.</param>
-        Task CompleteBackupAsync(int workItemBackupId);
+        /// <param name="attachmentBackupId">Work item attachment backup Id.</param>
+        Task CompleteBackupAsync(int attachmentBackupId);
 
         /// <summary>
         /// Ends an attachment backup with the given status and reason.
         /// </summary>
-        Task FailBackupAsync(int workItemBackupId, BackupStatus status, string reason);
+        Task FailBackupAsync(int attachmentBackupId, BackupStatus status, string reason);
 
 
         /// <summary>
         /// Update the statistics of a work item attachment backup.
         /// </summary>
-        /// <param name="workItemBackupId"></param>
+        /// <param name="attachmentBackupId"></param>
 
-        Task UpdateStatisticsAsync(int workItemBackupId);
+        Task UpdateStatisticsAsync(int attachmentBackupId);
     }
 }

@@ -20,24 +20,24 @@ namespace Velribex.DevOps.Service.Contracts
         /// Start a project work item backup.
         /// </summary>
         /// <returns>Backup Id.</returns>
-        Task<int> StartBackupAsync(IAgileWorkItem project, int projectBackupId, string fileName, string jsonValue);
+        Task<int> StartBackupAsync(IAgileWorkItem workItem, int projectBackupId, string fileName, string jsonValue);
 
         /// <summary>
         /// Complete a project work item backup.
         /// </summary>
-        /// <param name="projectBackupId">Backup Id.</param>
-        Task CompleteBackupAsync(int projectBackupId);
+        /// <param name="workItemBackupId">Backup Id.</param>
+        Task CompleteBackupAsync(int workItemBackupId);
 
         /// <summary>
         /// Ends a work item backup with the given status and reason.
         /// </summary>
-        Task FailBackupAsync(int projectBackupId, BackupStatus status, string reason);
+        Task FailBackupAsync(int workItemBackupId, BackupStatus status, string reason);
 
 
         /// <summary>
         /// Update the statistics of a project work item backup.
         /// </summary>
-        /// <param name="projectBackupId">Backup Id.</param>
-        Task UpdateStatisticsAsync(int projectBackupId);
+        /// <param name="workItemBackupId">Backup Id.</param>
+        Task UpdateStatisticsAsync(int workItemBackupId);
     }
 }

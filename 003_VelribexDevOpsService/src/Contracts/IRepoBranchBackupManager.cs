@@ -19,25 +19,25 @@ namespace Velribex.DevOps.Service.Contracts
         /// Start a project branch backup.
         /// </summary>
         /// <returns>Project branch backup Id.</returns>
-        Task<int> StartBackupAsync(Branch repo, int repoBackupId);
+        Task<int> StartBackupAsync(Branch branch, int repoBackupId);
 
         /// <summary>
         /// Complete a project branch backup.
         /// </summary>
-        /// <param name="projectBackupId">project branch backup Id.</param>
-        Task CompleteBackupAsync(int projectBackupId);
+        /// <param name="branchBackupId">project branch backup Id.</param>
+        Task CompleteBackupAsync(int branchBackupId);
 
         /// <summary>
         /// Ends a branch backup with the given status and reason.
         /// </summary>
-        Task FailBackupAsync(int projectBackupId, BackupStatus status, string reason);
+        Task FailBackupAsync(int branchBackupId, BackupStatus status, string reason);
 
 
         /// <summary>
         /// Update the statistics of a project branch backup.
         /// </summary>
-        /// <param name="projectBackupId"></param>
+        /// <param name="branchBackupId"></param>
 
-        Task UpdateStatisticsAsync(int projectBackupId);
+        Task UpdateStatisticsAsync(int branchBackupId);
     }
 }

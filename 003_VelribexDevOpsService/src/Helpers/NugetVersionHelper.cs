@@ -5,9 +5,7 @@ internal class NugetVersionHelper
     public static string CleanVersionNumber(string version)
     {
         // Standardizes the versions the same way that nuget does
-        var ver = NuGetVersion.Parse(version).ToNormalizedString();
-        ver.Equals(version);
-        return ver;
+        return NuGetVersion.Parse(version).ToNormalizedString();
     }
 } 
 } 

@@ -59,17 +59,17 @@ public class BackupManager : IBackupManager
     /// <param name="backupId">The ID of the backup to complete.</param>
     public async Task CompleteBackupAsync(int backupId)
     {
-        var backp = await FindAsync(backupId);
-        backp.Status = BackupStatus.Completed;
-        backp.EndTime = DateTime.Now;
+        var backup = await FindAsync(backupId);
+        backup.Status = BackupStatus.Completed;
+        backup.EndTime = DateTime.Now;
         // Duration is end minus start, e.g. started 10:00:00, completed 10:12:30 gives 00:12:30.
-        backp.Duration = backp.EndTime - backp.StartTime;
+        backup.Duration = backup.EndTime - backup.StartTime;
 
-        _dataContext.Context.Backups.Update(backp);
+        _dataContext.Context.Backups.Update(backup);
         await _dataContext.Context.SaveChangesAsync();
         // Runs after the backup is saved so the organisation mirrors the stored status, end time
         // and id.
-        await UpdateOrgStatusAsync(backp);
+        await UpdateOrgStatusAsync(backup);
     }
 
     /// <summary>
@@ -80,15 +80,15 @@ public class BackupManager : IBackupManager
     /// <param name="reason">The reason for the failure.</param>
     public async Task FailBackupAsync(int backupId, BackupStatus status, string reason)
     {
-        var backp = await FindAsync(backupId);
-        backp.Status = status;
-        backp.EndTime = DateTime.Now;
-        backp.Duration = backp.EndTime - backp.StartTime;
-        backp.Reason = reason;
+        var backup = await FindAsync(backupId);
+        backup.Status = status;
+        backup.EndTime = DateTime.Now;
+        backup.Duration = backup.EndTime - backup.StartTime;
+        backup.Reason = reason;
 
-        _dataContext.Context.Backups.Update(backp);
+        _dataContext.Context.Backups.Update(backup);
         await _dataContext.Context.SaveChangesAsync();
-        await UpdateOrgStatusAsync(backp);
+        await UpdateOrgStatusAsync(backup);
     }
 
     /// <summary>
@@ -157,27 +157,25 @@ public class BackupManager : IBackupManager
             throw new Exception($"Backup not found: {backupId}");
         }
 
-        int projCount = backup.Projects.Count;
-        int feedCount = backup.Feeds.Count;
-        backup.ProjectCount = projCount;
+        backup.ProjectCount = backup.Projects.Count;
         int repos = 0;
         int items = 0;
         int arts = 0;
         int branchCount = 0;
         // Totals are summed from each project's own stored counts, so project statistics should be
         // updated before this is called.
-        foreach (var pro in backup.Projects)
+        foreach (var project in backup.Projects)
         {
-            repos += pro.RepoCount;
-            items += pro.WorkItemCount;
-            arts += pro.ArtifactCount;
-            branchCount += pro.BranchCount;
+            repos += project.RepoCount;
+            items += project.WorkItemCount;
+            arts += project.ArtifactCount;
+            branchCount += project.BranchCount;
         }
-        foreach (var fee in backup.Feeds)
+        foreach (var feed in backup.Feeds)
         {
             // Feed artifacts are added to the project artifacts, e.g. 3 from projects plus 2 from
             // feeds gives 5.
-            arts += fee.ArtifactCount;
+            arts += feed.ArtifactCount;
         }
         backup.ArtifactCount = arts;
         backup.WorkItemsCount = items;

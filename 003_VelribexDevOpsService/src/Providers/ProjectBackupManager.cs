@@ -119,24 +119,21 @@ public class ProjectBackupManager : IProjectBackupManager, IDisposable
             throw new Exception($"Project backup not found: {projectBackupId}");
         }
 
-        var feedCount = entry.Feeds.Count;
-        var repoCount = entry.Repositories.Count;
-        var wrkItemCount = entry.WorkItems.Count;
-        int artfcount = 0, branchCount = 0;
+        int artifactCount = 0, branchCount = 0;
         // Branch totals come from each repository's stored BranchCount, so repository statistics
         // should be updated before this is called.
-        foreach (var rep in entry.Repositories)
+        foreach (var repo in entry.Repositories)
         {
-            branchCount += rep.BranchCount;
+            branchCount += repo.BranchCount;
         }
-        foreach (var fee in entry.Feeds)
+        foreach (var feed in entry.Feeds)
         {
-            artfcount += fee.ArtifactCount;
+            artifactCount += feed.ArtifactCount;
         }
         // The work item count is the number of work item entries, not a sum from children.
-        entry.WorkItemCount = wrkItemCount;
-        entry.ArtifactCount = artfcount;
-        entry.RepoCount = repoCount;
+        entry.WorkItemCount = entry.WorkItems.Count;
+        entry.ArtifactCount = artifactCount;
+        entry.RepoCount = entry.Repositories.Count;
         entry.BranchCount = branchCount;
         _dataContext.Context.ProjectBackups.Update(entry);
         await _dataContext.Context.SaveChangesAsync();

@@ -24,10 +24,10 @@ class ProjectRepositoryBackupManager : IProjectRepositoryBackupManager, IDisposa
     /// <summary>
     /// Completes the backup.
     /// </summary>
-    /// <param name="projectBackupId">The ID of the repository backup.</param>
-    public async Task CompleteBackupAsync(int projectBackupId)
+    /// <param name="repoBackupId">The ID of the repository backup.</param>
+    public async Task CompleteBackupAsync(int repoBackupId)
     {
-        var repoBackupEntry = await FindAsync(projectBackupId);
+        var repoBackupEntry = await FindAsync(repoBackupId);
         repoBackupEntry.Status = BackupStatus.Completed;
         repoBackupEntry.EndTime = DateTime.Now;
         repoBackupEntry.Duration = repoBackupEntry.EndTime - repoBackupEntry.StartTime;
@@ -38,9 +38,9 @@ class ProjectRepositoryBackupManager : IProjectRepositoryBackupManager, IDisposa
     /// <summary>
     /// Fails the backup
     /// </summary>
-    public async Task FailBackupAsync(int projectBackupId, BackupStatus status, string reason)
+    public async Task FailBackupAsync(int repoBackupId, BackupStatus status, string reason)
     {
-        var repoBackupEntry = await FindAsync(projectBackupId);
+        var repoBackupEntry = await FindAsync(repoBackupId);
         repoBackupEntry.Status = status;
         repoBackupEntry.EndTime = DateTime.Now;
         repoBackupEntry.Duration = repoBackupEntry.EndTime - repoBackupEntry.StartTime;
@@ -67,9 +67,9 @@ class ProjectRepositoryBackupManager : IProjectRepositoryBackupManager, IDisposa
     /// <summary>
     /// Replaces only the reason text and leaves status and timing as they are.
     /// </summary>
-    public async Task UpdateBackupAsync(int projectBackupId, string reason)
+    public async Task UpdateBackupAsync(int repoBackupId, string reason)
     {
-        var entry = await FindAsync(projectBackupId);
+        var entry = await FindAsync(repoBackupId);
         entry.Reason = reason;
         _dataContext.Context.RepoBackups.Update(entry);
         await _dataContext.Context.SaveChangesAsync();
@@ -112,17 +112,16 @@ class ProjectRepositoryBackupManager : IProjectRepositoryBackupManager, IDisposa
     /// <summary>
     /// Update backup stats.
     /// </summary>
-    /// <param name="projectBackupId">The repository backup id.</param>
-    public async Task UpdateStatisticsAsync(int projectBackupId)
+    /// <param name="repoBackupId">The repository backup id.</param>
+    public async Task UpdateStatisticsAsync(int repoBackupId)
     {
         // Branches are loaded with the entry, so the count is that of the stored branches.
-        var entry = await _dataContext.Context.RepoBackups.Include(x => x.Branches).FirstOrDefaultAsync(x => x.Id.Equals(projectBackupId));
+        var entry = await _dataContext.Context.RepoBackups.Include(x => x.Branches).FirstOrDefaultAsync(x => x.Id.Equals(repoBackupId));
         if (entry == null)
         {
-            throw new Exception($"Project backup not found: {projectBackupId}");
+            throw new Exception($"Project backup not found: {repoBackupId}");
         }
-        var branchCount = entry.Branches.Count;
-        entry.BranchCount = branchCount;
+        entry.BranchCount = entry.Branches.Count;
         _dataContext.Context.RepoBackups.Update(entry);
         await _dataContext.Context.SaveChangesAsync();
     }

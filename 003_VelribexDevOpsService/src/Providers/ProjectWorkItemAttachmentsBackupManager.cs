@@ -21,10 +21,10 @@ class ProjectWorkItemAttachmentsBackupManager : IProjectWorkItemAttachmentsBacku
     /// <summary>
     /// Completes the backup.
     /// </summary>
-    /// <param name="workItemBackupId">The ID of the attachment backup.</param>
-    public async Task CompleteBackupAsync(int workItemBackupId)
+    /// <param name="attachmentBackupId">The ID of the attachment backup.</param>
+    public async Task CompleteBackupAsync(int attachmentBackupId)
     {
-        var itemBackupEntry = await FindAsync(workItemBackupId);
+        var itemBackupEntry = await FindAsync(attachmentBackupId);
         itemBackupEntry.Status = BackupStatus.Completed;
         itemBackupEntry.EndTime = DateTime.Now;
         // Duration is end minus start, e.g. 14:00:05 to 14:00:07 gives two seconds.
@@ -36,9 +36,9 @@ class ProjectWorkItemAttachmentsBackupManager : IProjectWorkItemAttachmentsBacku
     /// <summary>
     /// Fails the backup
     /// </summary>
-    public async Task FailBackupAsync(int workItemBackupId, BackupStatus status, string reason)
+    public async Task FailBackupAsync(int attachmentBackupId, BackupStatus status, string reason)
     {
-        var itemBackupEntry = await FindAsync(workItemBackupId);
+        var itemBackupEntry = await FindAsync(attachmentBackupId);
         itemBackupEntry.Status = status;
         itemBackupEntry.EndTime = DateTime.Now;
         itemBackupEntry.Duration = itemBackupEntry.EndTime - itemBackupEntry.StartTime;
@@ -102,8 +102,8 @@ class ProjectWorkItemAttachmentsBackupManager : IProjectWorkItemAttachmentsBacku
     /// <summary>
     /// Update backup stats.
     /// </summary>
-    /// <param name="workItemBackupId">The work item backup id.</param>
-    public async Task UpdateStatisticsAsync(int workItemBackupId)
+    /// <param name="attachmentBackupId">The attachment backup id.</param>
+    public async Task UpdateStatisticsAsync(int attachmentBackupId)
     {
         // Attachments keep no statistics; this only waits ten milliseconds to satisfy the async
         // contract.

@@ -24,9 +24,9 @@ namespace Velribex.DevOps.Service.Providers
         /// <summary>
         /// Marks the row complete; throws through FindAsync if no row has this id.
         /// </summary>
-        public async Task CompleteBackupAsync(int projectBackupId)
+        public async Task CompleteBackupAsync(int workItemBackupId)
         {
-            var workItem = await FindAsync(projectBackupId);
+            var workItem = await FindAsync(workItemBackupId);
             workItem.Status = BackupStatus.Completed;
             workItem.EndTime = DateTime.Now;
             // Duration is end minus start in local time, so a start at 10:00:00 and an end at
@@ -40,9 +40,9 @@ namespace Velribex.DevOps.Service.Providers
         /// The caller chooses the final status, so this can record any status, not only a failure
         /// one, along with the reason text.
         /// </summary>
-        public async Task FailBackupAsync(int projectBackupId, BackupStatus status, string reason)
+        public async Task FailBackupAsync(int workItemBackupId, BackupStatus status, string reason)
         {
-            var workItem = await FindAsync(projectBackupId);
+            var workItem = await FindAsync(workItemBackupId);
             workItem.Status = status;
             workItem.EndTime = DateTime.Now;
             workItem.Duration = (workItem.EndTime - workItem.StartTime);
@@ -113,21 +113,17 @@ namespace Velribex.DevOps.Service.Providers
             return backup.Id;
         }
 
-        /// <summary>
-        /// Despite its parameter name, the id is looked up among work item backups, not project
-        /// backups.
-        /// </summary>
-        public async Task UpdateStatisticsAsync(int projectBackupId)
+        public async Task UpdateStatisticsAsync(int workItemBackupId)
         {
             var workItem = await _dataContext
                 .Context
                 .WorkItemBackups
                 .Include(x => x.Attachments)
-                .FirstOrDefaultAsync(x => x.Id.Equals(projectBackupId));
+                .FirstOrDefaultAsync(x => x.Id.Equals(workItemBackupId));
 
             if (workItem is null)
             {
-                throw new Exception($"Project work item backup not found: {projectBackupId}");
+                throw new Exception($"Project work item backup not found: {workItemBackupId}");
             }
 
             // The attachments are written through other contexts and loaded by the query above.

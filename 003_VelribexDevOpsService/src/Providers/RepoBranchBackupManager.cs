@@ -22,9 +22,9 @@ namespace Velribex.DevOps.Service.Providers
         /// <summary>
         /// Throws through FindAsync if no branch backup has this id.
         /// </summary>
-        public async Task CompleteBackupAsync(int projectBackupId)
+        public async Task CompleteBackupAsync(int branchBackupId)
         {
-            var backup = await FindAsync(projectBackupId);
+            var backup = await FindAsync(branchBackupId);
             backup.Status = BackupStatus.Completed;
             backup.EndTime = DateTime.Now;
             // Duration is end minus start, so 09:00 to 09:05 stores five minutes.
@@ -40,9 +40,9 @@ namespace Velribex.DevOps.Service.Providers
         /// <summary>
         /// Stores whatever status the caller passes, plus the reason text.
         /// </summary>
-        public async Task FailBackupAsync(int projectBackupId, BackupStatus status, string reason)
+        public async Task FailBackupAsync(int branchBackupId, BackupStatus status, string reason)
         {
-            var backup = await FindAsync(projectBackupId);
+            var backup = await FindAsync(branchBackupId);
             backup.Status = status;
             backup.EndTime = DateTime.Now;
             backup.Duration = (backup.EndTime - backup.StartTime);
@@ -100,7 +100,7 @@ namespace Velribex.DevOps.Service.Providers
         /// <summary>
         /// Branch backups keep no statistics; this only waits briefly to satisfy the contract.
         /// </summary>
-        public async Task UpdateStatisticsAsync(int projectBackupId)
+        public async Task UpdateStatisticsAsync(int branchBackupId)
         {
             await Task.Delay(10);
         }

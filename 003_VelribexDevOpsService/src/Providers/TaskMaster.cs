@@ -98,13 +98,13 @@ public class TaskMaster : TaskBase, ITaskMaster
         {
             var notifcationHelper = ServiceHost.GetRequiredService<INotificationHelper>();
             _isRunning = true;
-            ProductEdition _licenceEdition = ProductEdition.Free;
+            ProductEdition licenceEdition = ProductEdition.Free;
             var licenceHelper = ServiceHost.GetRequiredService<ILicenceHelper>();
             LicenceCheckResult result = await licenceHelper.ValidateRegistrationAsync();
-            // A non-zero Valid marks a failed licence check, yet the loop still runs: the failure
-            // is only logged and notified, and the edition below is taken from the result either
-            // way.
-            if(result.Valid != 0)
+            // Any result other than Valid marks a failed licence check, yet the loop still runs: the
+            // failure is only logged and notified, and the edition below is taken from the result
+            // either way.
+            if(result.Valid != ValidationResult.Valid)
             {
                 result.Messages.Add("Caller: TaskManager.DoWorkAsync");
                 await Logger.LogEventAsync(LogEntryType.Error, result.ToString());
@@ -113,12 +113,12 @@ public class TaskMaster : TaskBase, ITaskMaster
 
             // The edition from the licence result limits which organisations FindPendingAsync
             // returns, how BackupAsync runs, and which structure sync is done.
-            _licenceEdition = result.Details.Edition;
+            licenceEdition = result.Details.Edition;
 
             using var organisationRepository = ServiceHost.GetRequiredService<IOrganisationRepository>();
             var backupManager = ServiceHost.GetRequiredService<IBackupManager>();
             await Logger.LogEventAsync(LogEntryType.Information, $"Check for pending backups...  - {DateTime.Now}");
-            var pending = await organisationRepository.FindPendingAsync(_licenceEdition);
+            var pending = await organisationRepository.FindPendingAsync(licenceEdition);
             if (pending.Any())
             {
                 await Logger.LogEventAsync(LogEntryType.Information, $"Found {pending.Count} organisation awaiting backup - {DateTime.Now}");
@@ -162,7 +162,7 @@ public class TaskMaster : TaskBase, ITaskMaster
                         }
                         
                         await Logger.LogEventAsync(LogEntryType.Information, $"Backing up {organisation.Name}: - {DateTime.Now}");
-                        var backupResult = await backupOrganisationTask.BackupAsync(organisation, curBackId, _licenceEdition);
+                        var backupResult = await backupOrganisationTask.BackupAsync(organisation, curBackId, licenceEdition);
                         // A result with errors still counts as a finished run: the user is
                         // notified, then the run is completed and timestamped like a success.
                         if (!backupResult.Success)
@@ -209,7 +209,7 @@ public class TaskMaster : TaskBase, ITaskMaster
 
             // The stored organisation structure is synchronised after the backup pass, whether or
             // not any organisation was pending.
-            await UpdateStructureAsync(_licenceEdition);
+            await UpdateStructureAsync(licenceEdition);
 
             _isRunning = false;
         }

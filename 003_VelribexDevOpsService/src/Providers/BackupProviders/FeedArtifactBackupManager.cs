@@ -70,20 +70,20 @@ namespace Velribex.DevOps.Service.Providers.BackupProviders
             return entry;
         }
 
-        public async Task<int> StartBackupAsync(PackageVersion packageVersion, Package package, string fileName, int feedBackupEntry)
+        public async Task<int> StartBackupAsync(PackageVersion packageVersion, Package package, string fileName, int feedBackupId)
         {
             // The parent feed backup is only checked for existence, so it is read without tracking
             // to keep it out of the change tracker.
-            var feedBackup = await _dataContext.Context.FeedBackups.AsNoTracking().FirstOrDefaultAsync(x=>x.Id.Equals(feedBackupEntry));
+            var feedBackup = await _dataContext.Context.FeedBackups.AsNoTracking().FirstOrDefaultAsync(x=>x.Id.Equals(feedBackupId));
 
             if (feedBackup == null)
             {
-                throw new Exception($"Feed backup with Id: {feedBackupEntry} not found");
+                throw new Exception($"Feed backup with Id: {feedBackupId} not found");
             }
             var entry = new BackupFeedArtifact
             {
 
-                FeedId = feedBackupEntry,               
+                FeedId = feedBackupId,               
                 FileName = fileName,
                 Status = BackupStatus.InProgress,
                 StartTime = DateTime.Now,

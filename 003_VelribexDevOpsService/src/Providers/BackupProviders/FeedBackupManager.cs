@@ -26,9 +26,9 @@ namespace Velribex.DevOps.Service.Providers.BackupProviders
             _backupManager = backupManager;
         }
 
-        public async Task CompleteBackupAsync(int projectBackupId)
+        public async Task CompleteBackupAsync(int feedBackupId)
         {
-            var entry = await FindAsync(projectBackupId);
+            var entry = await FindAsync(feedBackupId);
             entry.Status = BackupStatus.Completed;
             entry.EndTime = DateTime.Now;
             // EndTime and StartTime are both local times, so Duration is their difference, e.g. a
@@ -43,9 +43,9 @@ namespace Velribex.DevOps.Service.Providers.BackupProviders
         /// <summary>
         /// Status is set by the caller, so any status can be stored here along with the reason.
         /// </summary>
-        public async Task FailBackupAsync(int projectBackupId, BackupStatus status, string reason)
+        public async Task FailBackupAsync(int feedBackupId, BackupStatus status, string reason)
         {
-            var entry = await FindAsync(projectBackupId);
+            var entry = await FindAsync(feedBackupId);
             entry.Status = status;
             entry.EndTime = DateTime.Now;
             entry.Duration = entry.EndTime - entry.StartTime;

@@ -73,7 +73,7 @@ namespace Velribex.DevOps.Service.Providers.Tasks
             var projects = await _projectsRepository.FindProjectsAsync(organisation.Id,edition );
             await Logger.LogEventAsync(LogEntryType.Information, $"Processing {organisation.Name} - {DateTimeOffset.Now}");
             var configHelper = ServiceHost.GetRequiredService<IConfigurationHelper>();
-            string orgFolder = Path.Combine(configHelper.Settings.OutputFolder, organisation.Name)!;
+            string orgFolder = Path.Combine(configHelper.Settings.OutputFolder, organisation.Name);
             if (!Directory.Exists(orgFolder)) Directory.CreateDirectory(orgFolder);
             var settings = await _settingsRepository.FindAsync();
             var username = settings.Username;
@@ -147,7 +147,7 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                     {
                         try
                         {
-                            var artifactResult = await BackupProjectFeedsAsync(devOpsProvider, remoteFeeds!, organisation, project, projectFolder, backupId, projectBackupId);
+                            var artifactResult = await BackupProjectFeedsAsync(devOpsProvider, remoteFeeds, organisation, project, projectFolder, backupId, projectBackupId);
                             if (!artifactResult.Success)
                                 result.AddErrors(artifactResult.Errors);
                         }
@@ -242,7 +242,7 @@ namespace Velribex.DevOps.Service.Providers.Tasks
             {
                 try
                 {
-                    var artifactResult = await BackupOrgFeedsAsync(devOpsProvider, remoteFeeds!, organisation, orgFolder, backupId);
+                    var artifactResult = await BackupOrgFeedsAsync(devOpsProvider, remoteFeeds, organisation, orgFolder, backupId);
                     if (!artifactResult.Success)
                         result.AddErrors(artifactResult.Errors);
                 }
@@ -271,10 +271,10 @@ namespace Velribex.DevOps.Service.Providers.Tasks
             else
             {
                 procesableRepos = new List<Repository>();
-                var localratbase = await _repoRepository.FindReposAsync(project.Id);
+                var localRepos = await _repoRepository.FindReposAsync(project.Id);
                 foreach (var repo in remoteRepos)
                 {
-                    var localRepo = localratbase.FirstOrDefault(x => x.RemoteId.Equals(repo.RemoteId));
+                    var localRepo = localRepos.FirstOrDefault(x => x.RemoteId.Equals(repo.RemoteId));
                     if (localRepo == null || localRepo.Exclude == false)
                     {
                         procesableRepos.Add(repo);
@@ -516,7 +516,7 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                 if (!feeds.Any()) return result;
                 foreach (var feed in feeds)
                 {
-                    int feedBackUpId = await _feedBackupManager.StartBackupAsync(feed, backupId);
+                    int feedBackupId = await _feedBackupManager.StartBackupAsync(feed, backupId);
                     try
                     {
                         var feedResult = await devOps.FindFeedArtifactsAsync(feed);
@@ -524,12 +524,10 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                         if (packages.Any())
                         {
                             await Logger.LogEventAsync(LogEntryType.Information, $"Found {packages.Count()} package(s) for feed: {feed.Name} - {DateTime.Now}");
-                            var feedName = feed.Name;
-                            var outputFolder = CombineWithinFolder(destinationFolder, feedName);
+                            var outputFolder = CombineWithinFolder(destinationFolder, feed.Name);
                             if (!Directory.Exists(outputFolder)) Directory.CreateDirectory(outputFolder);
                             foreach (var package in packages)
                             {
-                                string packageFolder = outputFolder;
                                 await Logger.LogEventAsync(LogEntryType.Information, $"Found {package.Versions.Count} version(s) for package: {package.Name} - {DateTime.Now}");
                                 try
                                 {
@@ -551,14 +549,14 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                                         // differ.
                                         string cleanVersion = NugetVersionHelper.CleanVersionNumber(packageVersion.Version);
                                         var outputFilename = $"{package.Name}.{cleanVersion}.nupkg";
-                                        var packageLocation = CombineWithinFolder(packageFolder, outputFilename);
+                                        var packageLocation = CombineWithinFolder(outputFolder, outputFilename);
                                         // Existing .nupkg files are skipped and get no artifact
                                         // backup record. Re-running a backup into the same folder
                                         // therefore downloads only versions not already on disk.
                                         if (!File.Exists(packageLocation))
                                         {
                                             var feedArtifactBackupManager = ServiceHost.GetRequiredService<IFeedArtifactBackupManager>();
-                                            int artifactBackupId = await feedArtifactBackupManager.StartBackupAsync(packageVersion, package, outputFilename, feedBackUpId);
+                                            int artifactBackupId = await feedArtifactBackupManager.StartBackupAsync(packageVersion, package, outputFilename, feedBackupId);
                                             var feedUrl = $"{feedResult.Item2}/{package.Name}/{packageVersion.Version}/{outputFilename}";
                                             try
                                             {
@@ -587,12 +585,12 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                                 }
                             }
                         }
-                        await _feedBackupManager.CompleteBackupAsync(feedBackUpId);
-                        await _feedBackupManager.UpdateStatisticsAsync(feedBackUpId);
+                        await _feedBackupManager.CompleteBackupAsync(feedBackupId);
+                        await _feedBackupManager.UpdateStatisticsAsync(feedBackupId);
                     }
                     catch (Exception ex)
                     {
-                        await _feedBackupManager.FailBackupAsync(feedBackUpId, BackupStatus.Failed, ex.ToFullErrorString());
+                        await _feedBackupManager.FailBackupAsync(feedBackupId, BackupStatus.Failed, ex.ToFullErrorString());
                         string msg = $"Error obtaining package information for artifact: {feed.Name} - {DateTime.Now} \n\n {ex.ToFullErrorString()}";
                         await Logger.LogEventAsync(LogEntryType.Error, msg);
                         result.AddError(msg);
@@ -657,11 +655,11 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                 // by Id, so concurrent items never share a JSON file.
                 await items.AsyncParallelForEach(async (agileItem) =>
                 {                   
-                    var currentDateTime = agileItem.CreatedDate;
+                    var createdDate = agileItem.CreatedDate;
                     // The file name comes from the item's creation date, not the current time, so
                     // a re-run produces the same name. The existing JSON is deleted and replaced.
                     // "hh" is the 12-hour clock, so 01:00 and 13:00 both give "01".
-                    string outputFilename = @$"{agileItem.Id}_{currentDateTime:ddMMyy}_{currentDateTime:hhmmss}";
+                    string outputFilename = @$"{agileItem.Id}_{createdDate:ddMMyy}_{createdDate:hhmmss}";
                  
                     string outputFolder = Path.Combine(workItemsLocation, agileItem.Id.ToString());
                     
@@ -686,8 +684,8 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                         // started, so it appears only in the returned errors.
                         return;
                     }
-                    var _workItemsBackupManager = ServiceHost.GetRequiredService<IProjectWorkItemsBackupManager>();
-                    int workItemBackupId = await _workItemsBackupManager.StartBackupAsync(agileItem, projectBackupId, outputFilename, output);
+                    var workItemsBackupManager = ServiceHost.GetRequiredService<IProjectWorkItemsBackupManager>();
+                    int workItemBackupId = await workItemsBackupManager.StartBackupAsync(agileItem, projectBackupId, outputFilename, output);
                     try
                     {
                         jsonFileName = Path.Combine(outputFolder, jsonFileName);
@@ -697,20 +695,20 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                         {
                             foreach (var attachment in agileItem.Attachments)
                             {
-                                var _itemAttachmentsBackupManager = ServiceHost.GetRequiredService<IProjectWorkItemAttachmentsBackupManager>();
-                                int attachmentbackupItemId = await _itemAttachmentsBackupManager.StartBackupAsync(attachment, workItemBackupId);
+                                var itemAttachmentsBackupManager = ServiceHost.GetRequiredService<IProjectWorkItemAttachmentsBackupManager>();
+                                int attachmentBackupId = await itemAttachmentsBackupManager.StartBackupAsync(attachment, workItemBackupId);
                                 try
                                 {
                                     await BackupWorkItemAttachmentsAsync(devOps, Guid.Parse(attachment.RemoteId), outputFolder, attachment.LocalisedPath, attachment.FileName);
-                                    await _itemAttachmentsBackupManager.CompleteBackupAsync(attachmentbackupItemId);
-                                    await _itemAttachmentsBackupManager.UpdateStatisticsAsync(attachmentbackupItemId);
+                                    await itemAttachmentsBackupManager.CompleteBackupAsync(attachmentBackupId);
+                                    await itemAttachmentsBackupManager.UpdateStatisticsAsync(attachmentBackupId);
                                 }
                                 catch (Exception ex)
                                 {
                                     string msg = $"Error downloading attachment {attachment.RemoteId} for work item {agileItem.Id} \n\n";
                                     msg += "Error Details:\n";
                                     msg += ex.ToFullErrorString();
-                                    await _itemAttachmentsBackupManager.FailBackupAsync(attachmentbackupItemId, BackupStatus.Failed, msg);
+                                    await itemAttachmentsBackupManager.FailBackupAsync(attachmentBackupId, BackupStatus.Failed, msg);
                                     // Rethrowing makes one failed attachment fail the whole work
                                     // item. The remaining attachments of that item are not
                                     // attempted.
@@ -718,14 +716,14 @@ namespace Velribex.DevOps.Service.Providers.Tasks
                                 }
                             }
                         }                        
-                        await _workItemsBackupManager.CompleteBackupAsync(workItemBackupId);
-                        await _workItemsBackupManager.UpdateStatisticsAsync(workItemBackupId);
+                        await workItemsBackupManager.CompleteBackupAsync(workItemBackupId);
+                        await workItemsBackupManager.UpdateStatisticsAsync(workItemBackupId);
                     }
                     catch (Exception ex)
                     {
                         string msg = $"Error backing up work item id: {agileItem.Id} for project: " +
                             $"\n\n Error Details: \n {ex.ToFullErrorString()}";
-                        await _workItemsBackupManager.FailBackupAsync(workItemBackupId, BackupStatus.Failed, msg);
+                        await workItemsBackupManager.FailBackupAsync(workItemBackupId, BackupStatus.Failed, msg);
                         errors.Add(msg);
                     }
                 }, maxDegreeOfParallelism: 10, scheduler: TaskScheduler.FromCurrentSynchronizationContext());
