@@ -17,7 +17,6 @@ namespace Velribex.DevOps.Database.MySql {
 
 		public MySqlDataContext(DbContextOptions options) :
 			base(options) {
-			var extensions = options.Extensions;
 		}
 
 		/// <inheritdoc />
@@ -44,8 +43,7 @@ namespace Velribex.DevOps.Database.MySql {
 				options => { })
 			;
 
-			var context = new MySqlDataContext(builder.Options) {ConnectionString = connectionString};
-			return context;
+			return new MySqlDataContext(builder.Options) {ConnectionString = connectionString};
 		}
 
 		public override bool CheckRequiresMigration() {
@@ -53,8 +51,7 @@ namespace Velribex.DevOps.Database.MySql {
 		}
 
 		public override async Task<bool> CheckRequiresMigrationAsync() {
-			var migs = await Database.GetPendingMigrationsAsync();
-			return migs.Any();
+			return (await Database.GetPendingMigrationsAsync()).Any();
 		}
 
 		/// <inheritdoc />
