@@ -73,11 +73,11 @@ namespace Velribex.DevOps.Core.Helpers
 
             foreach (var item in source)
             {
-                var temp = new T2();
+                var target = new T2();
 
-                Map(item, temp);
+                Map(item, target);
 
-                list.Add(temp);
+                list.Add(target);
             }
 
             return list;
