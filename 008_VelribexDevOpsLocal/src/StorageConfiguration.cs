@@ -12,9 +12,9 @@ public static class StorageConfiguration
     /// Must run before any provider is built, since location and file password are derived from
     /// these values on every build.
     /// </summary>
-    public static void SetCompanyAndProduct(string companName, string productName, bool useLocalConfig = false)
+    public static void SetCompanyAndProduct(string companyName, string productName, bool useLocalConfig = false)
     {
-        CompanyName = companName;
+        CompanyName = companyName;
         ProductName = productName;
         UseLocalConfig = useLocalConfig;
     }
