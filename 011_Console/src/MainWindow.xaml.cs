@@ -102,15 +102,15 @@ public partial class MainWindow : MetroWindow
 
             if (ctnMain.Content is OrganisationView)
             {
-                var cuVm = (OrganisationView)ctnMain.Content;
+                var currentView = (OrganisationView)ctnMain.Content;
                 // Reselecting the organisation already shown does nothing.
-                if (cuVm.ViewModel.OrganisationId != ViewModel.SelectedOrganisation.OrganisationId)
+                if (currentView.ViewModel.OrganisationId != ViewModel.SelectedOrganisation.OrganisationId)
                 {
-                    if (cuVm.ViewModel.DataHasChanged)
+                    if (currentView.ViewModel.DataHasChanged)
                     {
                         if (await UI.ShowConfirmationDialogAsync("Confirmation Required", "The Organisation setup has been changed.  Do you want to continue without saving?"))
                         {
-                            cuVm.SetOrganisation(ViewModel.SelectedOrganisation.OrganisationId);
+                            currentView.SetOrganisation(ViewModel.SelectedOrganisation.OrganisationId);
                             // Keeps SelectedIndex in step with the organisation now shown.
                             ViewModel.SelectedIndex = ViewModel.Organisations.IndexOf(ViewModel.SelectedOrganisation);
                         }
@@ -120,13 +120,13 @@ public partial class MainWindow : MetroWindow
                             // SelectionChanged again, but the ids then match, so nothing more
                             // happens.
                             e.Handled = true;
-                            var currentOrgMenuItem = ViewModel.Organisations.FirstOrDefault(x => x.OrganisationId.Equals(cuVm.ViewModel.OrganisationId));
+                            var currentOrgMenuItem = ViewModel.Organisations.FirstOrDefault(x => x.OrganisationId.Equals(currentView.ViewModel.OrganisationId));
                             ViewModel.SelectedOrganisation = currentOrgMenuItem;
                         }
                     }
                     else
                     {
-                        cuVm.SetOrganisation(currentSelection.OrganisationId);
+                        currentView.SetOrganisation(currentSelection.OrganisationId);
                     }
                 }
             }

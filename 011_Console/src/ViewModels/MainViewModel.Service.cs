@@ -16,7 +16,7 @@ namespace Console.ViewModels
         private async Task CheckServiceAsync()
         {
             var configuration = ServiceHost.GetRequiredService<IConfigurationHelper>();
-            if (ServiceController.GetServices().Any(fr) || configuration.Settings.NotifiedAboutInstallingService)
+            if (ServiceController.GetServices().Any(IsRainyDayService) || configuration.Settings.NotifiedAboutInstallingService)
             {
                 return;
             }

@@ -33,7 +33,7 @@ namespace Console.ViewModels
         private string serviceName = "RainyDay Backup Service";
         private bool _registered = true;
         private bool orgSelectionEnabled = true;
-        private ProductEdition _licenceEditon;
+        private ProductEdition _licenceEdition;
         private string _licenceeName;
 
         public event EventHandler OnLogoutCalled = (e, x) => { };
@@ -53,7 +53,7 @@ namespace Console.ViewModels
         {
             get
             {
-                return _registered ? $"Edition: {_licenceEditon}" : "Unregistered";
+                return _registered ? $"Edition: {_licenceEdition}" : "Unregistered";
             }
         }
 
@@ -203,7 +203,7 @@ namespace Console.ViewModels
                     // edition not listed falls to the default and is never limited. If the list
                     // has not been loaded yet, Count is null and the lifted comparison returns
                     // false, so the command stays disabled.
-                    switch (_licenceEditon)
+                    switch (_licenceEdition)
                     {
                         case ProductEdition.Free: return _organisations?.Count < 1;
                         case ProductEdition.Standard: return _organisations?.Count < 2;
@@ -302,7 +302,7 @@ namespace Console.ViewModels
                                 // Any failure while reloading is treated as unlicensed. That
                                 // disables the add and import commands.
                                 Registered = false;
-                                _licenceEditon = ProductEdition.Invalid;
+                                _licenceEdition = ProductEdition.Invalid;
                             }
                         }
                     };
@@ -499,7 +499,7 @@ namespace Console.ViewModels
                     // Uses the same edition limits as AddOrganisationCommand, so imports cannot
                     // take the count past what that edition allows. Any change to one switch needs
                     // the same change in the other.
-                    switch (_licenceEditon)
+                    switch (_licenceEdition)
                     {
                         case ProductEdition.Free: return _organisations?.Count < 1;
                         case ProductEdition.Standard: return _organisations?.Count < 2;
@@ -545,7 +545,7 @@ namespace Console.ViewModels
 
                 using (var orgRepo = ServiceHost.GetRequiredService<IOrganisationRepository>())
                 {
-                    Organisations = BuildOrgansiationMenu(await orgRepo.FindAsync(_licenceEditon));
+                    Organisations = BuildOrgansiationMenu(await orgRepo.FindAsync(_licenceEdition));
                 }
 
                 IsBusy = false;
@@ -561,7 +561,7 @@ namespace Console.ViewModels
         /// <summary>
         /// Full load: validates the licence, then loads organisations filtered by the edition just
         /// found, then checks the service and starts the updater. The licence step must come first,
-        /// because FindAsync and the command limits both read _licenceEditon.
+        /// because FindAsync and the command limits both read _licenceEdition.
         /// </summary>
         public async Task LoadAsync(bool dontShowRegistration = false)
         {
@@ -582,14 +582,14 @@ namespace Console.ViewModels
                     {
                         Registered = true;
 
-                        _licenceEditon = result.Details.Edition;
+                        _licenceEdition = result.Details.Edition;
                         _licenceeName = result.Details.Licencee;
                     }
                     else
                     {
                         Registered = false;
 
-                        _licenceEditon = ProductEdition.Invalid;
+                        _licenceEdition = ProductEdition.Invalid;
                         _licenceeName = string.Empty;
                     }
 
@@ -610,7 +610,7 @@ namespace Console.ViewModels
 
                 using (var orgRepo = ServiceHost.GetRequiredService<IOrganisationRepository>())
                 {
-                    Organisations = BuildOrgansiationMenu(await orgRepo.FindAsync(_licenceEditon));
+                    Organisations = BuildOrgansiationMenu(await orgRepo.FindAsync(_licenceEdition));
                 }
 
                 await CheckServiceAsync();
@@ -698,20 +698,20 @@ namespace Console.ViewModels
 
                 // Organisations may still be null if this message arrives before the first load
                 // finishes; nothing is updated then.
-                if (obj is Velribex.DevOps.Entities.Organisation firstORg)
+                if (obj is Velribex.DevOps.Entities.Organisation organisation)
                 {
-                    var menu = Organisations?.FirstOrDefault(x => x.OrganisationId.Equals(firstORg.Id));
+                    var menu = Organisations?.FirstOrDefault(x => x.OrganisationId.Equals(organisation.Id));
 
                     if (menu != null)
                     {
-                        menu.Name = firstORg.Name;
-                        menu.IsEnabled = firstORg.Enabled;
+                        menu.Name = organisation.Name;
+                        menu.IsEnabled = organisation.Enabled;
                     }
                 }
             }
         }
 
-        private bool fr(ServiceController x)
+        private bool IsRainyDayService(ServiceController x)
         {
             return x.ServiceName.Equals(serviceName, StringComparison.OrdinalIgnoreCase);
         }

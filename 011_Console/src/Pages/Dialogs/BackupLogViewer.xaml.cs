@@ -15,12 +15,12 @@ namespace Console.Pages.Dialogs
     /// </summary>
     public partial class BackupLogViewer : CustomDialog
     {
-        private BackupLogViewerViewModel _viewwModel;
+        private BackupLogViewerViewModel _viewModel;
         public BackupLogViewerViewModel ViewModel
         {
-            get => _viewwModel;
+            get => _viewModel;
             // Setting DataContext here keeps the bindings on the current view model.
-            set { _viewwModel = value; DataContext = _viewwModel; }
+            set { _viewModel = value; DataContext = _viewModel; }
         }
 
         public event EventHandler<bool> OnClosed = (e, x) => { };

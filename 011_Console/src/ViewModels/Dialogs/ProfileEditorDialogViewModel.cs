@@ -30,7 +30,7 @@ public class ProfileEditorDialogViewModel : ViewModel
     private bool _passwordSet = false;
     private bool _emailSet = false;
     private string? _currentPassword;
-    private string? _originalEmailAddres;
+    private string? _originalEmailAddress;
 
     public ICommand CancelCommand
     {
@@ -215,13 +215,13 @@ public class ProfileEditorDialogViewModel : ViewModel
         EmailMessage = string.Empty;
 
         // Until LoadAsync has read the stored address, no email change can be enabled.
-        if (string.IsNullOrWhiteSpace(_originalEmailAddres))
+        if (string.IsNullOrWhiteSpace(_originalEmailAddress))
         {
             return false;
         }
         // An address equal to the stored one, ignoring case, counts as unchanged and is not
         // offered for update.
-        if (_originalEmailAddres.Equals(AdminEmailAddress, StringComparison.OrdinalIgnoreCase))
+        if (_originalEmailAddress.Equals(AdminEmailAddress, StringComparison.OrdinalIgnoreCase))
         {
             return _emailSet;
         }
@@ -276,7 +276,7 @@ public class ProfileEditorDialogViewModel : ViewModel
                     AdminEmailAddressConfirm = string.Empty;
                     // The new address becomes the baseline, so the ValidateEmails call that
                     // follows sees it as unchanged and leaves the command disabled.
-                    _originalEmailAddres = AdminEmailAddress;
+                    _originalEmailAddress = AdminEmailAddress;
 
                     ValidateEmails();
 
@@ -358,7 +358,7 @@ public class ProfileEditorDialogViewModel : ViewModel
     }
 
     /// <summary>
-    /// Loads the username and the stored admin email; _originalEmailAddres is set before
+    /// Loads the username and the stored admin email; _originalEmailAddress is set before
     /// AdminEmailAddress so the validation run by its setter compares against the loaded value.
     /// </summary>
     public async Task LoadAsync()
@@ -372,7 +372,7 @@ public class ProfileEditorDialogViewModel : ViewModel
                 var settings = await settingsRepo.FindAsync();
 
                 Username = settings.Username;
-                _originalEmailAddres = settings.AdminEmailAddress;
+                _originalEmailAddress = settings.AdminEmailAddress;
                 AdminEmailAddress = settings.AdminEmailAddress;
             }
 

@@ -30,7 +30,7 @@ public class OrganisationViewModel : ViewModel
     private Velribex.DevOps.Entities.Organisation? _currentOrganisation;
     private List<ComboEnumOption<BackupScheduleType>> _scheduleTypes;
     List<ComboEnumOption<StorageMode>> _storageModes;
-    private bool _isSycning;
+    private bool _isSyncing;
     private ObservableCollection<Project> _projects;
     private ObservableCollection<ArtifactFeed>? _feeds;
     private Project? _selectedProject;
@@ -50,7 +50,7 @@ public class OrganisationViewModel : ViewModel
     private string? _feedUrl;
     private ArtifactFeed? _selectedFeed;
     private bool _registered;
-    private ProductEdition _licenceEditon;
+    private ProductEdition _licenceEdition;
     private List<AvailableFeed>? _availableFeeds;
     private AvailableFeed? _selectedAvailableFeed;
     private ProjectWiki? _selectedExcludedWiki;
@@ -151,7 +151,7 @@ public class OrganisationViewModel : ViewModel
             if (_currentOrganisation != value)
             {
                 _currentOrganisation = value;
-                _editingOrgNam = false;
+                _editingOrgName = false;
                 NotifyAllPropertiesDidChange();
             }
         }
@@ -224,7 +224,7 @@ public class OrganisationViewModel : ViewModel
 
     public bool Enabled
     {
-        get => _currentOrganisation == null ? false : (bool)_currentOrganisation.Enabled;
+        get => _currentOrganisation == null ? false : _currentOrganisation.Enabled;
         set
         {
             _currentOrganisation!.Enabled = value;
@@ -234,7 +234,7 @@ public class OrganisationViewModel : ViewModel
 
     public bool BackupArtifacts
     {
-        get => _currentOrganisation == null ? false : (bool)_currentOrganisation.BackupArtifacts;
+        get => _currentOrganisation == null ? false : _currentOrganisation.BackupArtifacts;
         set
         {
             _currentOrganisation!.BackupArtifacts = value;
@@ -244,7 +244,7 @@ public class OrganisationViewModel : ViewModel
 
     public bool BackupAllArtifacts
     {
-        get => _currentOrganisation == null ? false : (bool)_currentOrganisation.BackupAllArtifacts;
+        get => _currentOrganisation == null ? false : _currentOrganisation.BackupAllArtifacts;
         set
         {
             _currentOrganisation!.BackupAllArtifacts = value;
@@ -260,7 +260,7 @@ public class OrganisationViewModel : ViewModel
 
     public bool BackupRepos
     {
-        get => _currentOrganisation == null ? false : (bool)_currentOrganisation.BackupRepos;
+        get => _currentOrganisation == null ? false : _currentOrganisation.BackupRepos;
         set
         {
             _currentOrganisation!.BackupRepos = value;
@@ -271,7 +271,7 @@ public class OrganisationViewModel : ViewModel
 
     public bool BackupAllRepos
     {
-        get => _currentOrganisation == null ? false : (bool)_currentOrganisation.BackupAllRepos;
+        get => _currentOrganisation == null ? false : _currentOrganisation.BackupAllRepos;
         set
         {
             _currentOrganisation!.BackupAllRepos = value;
@@ -283,7 +283,7 @@ public class OrganisationViewModel : ViewModel
 
     public bool BackupTags
     {
-        get => _currentOrganisation == null ? false : (bool)_currentOrganisation.BackupRepoTags;
+        get => _currentOrganisation == null ? false : _currentOrganisation.BackupRepoTags;
         set
         {
             _currentOrganisation!.BackupRepoTags = value;
@@ -293,7 +293,7 @@ public class OrganisationViewModel : ViewModel
 
     public bool BackupWorkItems
     {
-        get => _currentOrganisation == null ? false : (bool)_currentOrganisation.BackupWorkItems;
+        get => _currentOrganisation == null ? false : _currentOrganisation.BackupWorkItems;
         set
         {
             _currentOrganisation!.BackupWorkItems = value;
@@ -304,7 +304,7 @@ public class OrganisationViewModel : ViewModel
 
     public bool BackupAllWorkItems
     {
-        get => _currentOrganisation == null ? false : (bool)_currentOrganisation.BackupAllWorkItems;
+        get => _currentOrganisation == null ? false : _currentOrganisation.BackupAllWorkItems;
         set
         {
             _currentOrganisation!.BackupAllWorkItems = value;
@@ -319,10 +319,10 @@ public class OrganisationViewModel : ViewModel
 
     public bool Syncing
     {
-        get => _isSycning;
+        get => _isSyncing;
         set
         {
-            _isSycning = value;
+            _isSyncing = value;
             NotifyPropertiesChanged(nameof(Syncing), nameof(NotSyncing));
             // Save, Delete and the action menu check Syncing, so they are disabled while a sync
             // runs.
@@ -332,7 +332,7 @@ public class OrganisationViewModel : ViewModel
 
     public bool AutoAddNewProjects
     {
-        get => _currentOrganisation == null ? false : (bool)_currentOrganisation.AutoAddNewProjects;
+        get => _currentOrganisation == null ? false : _currentOrganisation.AutoAddNewProjects;
         set
         {
             _currentOrganisation!.AutoAddNewProjects = value;
@@ -342,7 +342,7 @@ public class OrganisationViewModel : ViewModel
 
     public bool AutoAddNewRepos
     {
-        get => _currentOrganisation == null ? false : (bool)_currentOrganisation.AutoAddNewRepos;
+        get => _currentOrganisation == null ? false : _currentOrganisation.AutoAddNewRepos;
         set
         {
             _currentOrganisation!.AutoAddNewRepos = value;
@@ -352,7 +352,7 @@ public class OrganisationViewModel : ViewModel
 
     public bool AutoAddNewWorkItemTypes
     {
-        get => _currentOrganisation == null ? false : (bool)_currentOrganisation.AutoAddNewWorkItemTypes;
+        get => _currentOrganisation == null ? false : _currentOrganisation.AutoAddNewWorkItemTypes;
         set
         {
             _currentOrganisation!.AutoAddNewWorkItemTypes = value;
@@ -373,7 +373,7 @@ public class OrganisationViewModel : ViewModel
 
     public bool IncludeClosedItems
     {
-        get => _currentOrganisation == null ? false : (bool)_currentOrganisation.IncludeClosedWorkITems;
+        get => _currentOrganisation == null ? false : _currentOrganisation.IncludeClosedWorkITems;
         set
         {
             // Acts only on a real change. Turning closed items on clears LastWorkItemSync, the
@@ -392,7 +392,7 @@ public class OrganisationViewModel : ViewModel
 
     public bool BackupPipelines
     {
-        get => _currentOrganisation == null ? false : (bool)_currentOrganisation.BackupPipelines;
+        get => _currentOrganisation == null ? false : _currentOrganisation.BackupPipelines;
         set
         {
             _currentOrganisation!.BackupPipelines = value;
@@ -402,7 +402,7 @@ public class OrganisationViewModel : ViewModel
 
     public bool BackupAllPipelines
     {
-        get => _currentOrganisation == null ? false : (bool)_currentOrganisation.BackupAllPipelines;
+        get => _currentOrganisation == null ? false : _currentOrganisation.BackupAllPipelines;
         set
         {
             _currentOrganisation!.BackupAllPipelines = value;
@@ -427,7 +427,7 @@ public class OrganisationViewModel : ViewModel
 
     public bool EnableAltZipMode
     {
-        get => _currentOrganisation == null ? false : (bool)_currentOrganisation.EnableZipModeTwo;
+        get => _currentOrganisation == null ? false : _currentOrganisation.EnableZipModeTwo;
         set
         {
             _currentOrganisation!.EnableZipModeTwo = value;
@@ -548,7 +548,7 @@ public class OrganisationViewModel : ViewModel
 
     public bool BackupWiki
     {
-        get => _currentOrganisation == null ? false : (bool)_currentOrganisation.BackupWikis;
+        get => _currentOrganisation == null ? false : _currentOrganisation.BackupWikis;
         set
         {
             _currentOrganisation!.BackupWikis = value;
@@ -559,7 +559,7 @@ public class OrganisationViewModel : ViewModel
 
     public bool BackupAllWikis
     {
-        get => _currentOrganisation == null ? false : (bool)_currentOrganisation.BackupAllWikis;
+        get => _currentOrganisation == null ? false : _currentOrganisation.BackupAllWikis;
         set
         {
             _currentOrganisation!.BackupAllWikis = value;
@@ -999,14 +999,14 @@ public class OrganisationViewModel : ViewModel
     {
         //Check for editing limits
         if (SelectedExcludedRepo == null ||
-            _licenceEditon == ProductEdition.Unregistered ||
-            _licenceEditon is ProductEdition.Invalid) return false;
-        if (_licenceEditon == ProductEdition.Enterprise) return true;
+            _licenceEdition == ProductEdition.Unregistered ||
+            _licenceEdition is ProductEdition.Invalid) return false;
+        if (_licenceEdition == ProductEdition.Enterprise) return true;
         // Limits count only the included repositories of the selected project. Unregistered and
         // Invalid never allow including, and Enterprise has no limit. Standard stops at 5: with 5
         // already included, 5 < 5 is false. Professional stops at 20, and Free allows one. A null
         // list compares as false, which disables the command.
-        switch (_licenceEditon)
+        switch (_licenceEdition)
         {
             case ProductEdition.Enterprise:
                 return true;
@@ -1134,14 +1134,14 @@ public class OrganisationViewModel : ViewModel
 
     #region editing org name
 
-    private bool _editingOrgNam;
+    private bool _editingOrgName;
 
     public bool EditingOrgName
     {
-        get => _editingOrgNam;
+        get => _editingOrgName;
         set
         {
-            _editingOrgNam = value;
+            _editingOrgName = value;
             NotifyPropertiesChanged(nameof(EditingOrgName), nameof(EditingOrgNameReverse));
         }
     }
@@ -1202,7 +1202,7 @@ public class OrganisationViewModel : ViewModel
     /// </summary>
     public OrganisationViewModel(ProductEdition edition) : this()
     {
-        _licenceEditon = edition;
+        _licenceEdition = edition;
         BuildScheduleTypes();
     }
 
@@ -1258,12 +1258,12 @@ public class OrganisationViewModel : ViewModel
                 if (edition != ProductEdition.Unregistered && edition != ProductEdition.Invalid)
                 {
                     _registered = true;
-                    _licenceEditon = edition;
+                    _licenceEdition = edition;
                 }
                 else
                 {
                     _registered = false;
-                    _licenceEditon = ProductEdition.Unregistered;
+                    _licenceEdition = ProductEdition.Unregistered;
                 }
             }
 
@@ -1299,7 +1299,7 @@ public class OrganisationViewModel : ViewModel
                                         // is cleared again below.
                                         this.SelectedStorageMode = CurrentOrganisation.StorageMode;
 
-                                        var projects = await projectsRepo.FindProjectsAsync(_orgId, _licenceEditon);
+                                        var projects = await projectsRepo.FindProjectsAsync(_orgId, _licenceEdition);
                                         Projects = projects.ToObservable();
 
                                         var feeds = await feedsRepo.FindFeedsAsync(_orgId);
@@ -1323,7 +1323,7 @@ public class OrganisationViewModel : ViewModel
                                         // organisation reports NeedsSync. The task is not awaited,
                                         // so the load completes and the view is usable while the
                                         // sync runs.
-                                        if (!_isSycning)
+                                        if (!_isSyncing)
                                             Task.Run(async () =>
                                             {
                                                 //Call the sync
@@ -1375,7 +1375,7 @@ public class OrganisationViewModel : ViewModel
     {
         if (CurrentOrganisation == null)
             return;
-        if (_isSycning) return;
+        if (_isSyncing) return;
         // LoadAsync clears DataHasChanged, so the value from before the sync is put back
         // afterwards, on both the success and the error path.
         var tempChanged = DataHasChanged;
@@ -1456,7 +1456,7 @@ public class OrganisationViewModel : ViewModel
         };
         // Hourly is inserted first only for Professional and Enterprise, giving Hour, Day, Week,
         // Month. Other editions get Day, Week, Month.
-        if (_licenceEditon == ProductEdition.Professional || _licenceEditon == ProductEdition.Enterprise)
+        if (_licenceEdition == ProductEdition.Professional || _licenceEdition == ProductEdition.Enterprise)
             tempScheduleTypes.Insert(0,
                 new ComboEnumOption<BackupScheduleType>
                     { DisplayName = "Hour(s)", Value = BackupScheduleType.Hourly });
@@ -1483,9 +1483,9 @@ public class OrganisationViewModel : ViewModel
                 DataHasChanged = false;
                 break;
             case OrgAction.ForceFullWorkItemBackup:
-                var result2 = await UI.ShowConfirmationDialogAsync("Reset work item Sync timestamp",
+                var resetConfirmed = await UI.ShowConfirmationDialogAsync("Reset work item Sync timestamp",
                     $"Resetting the work item sync timestamp will trigger a download of all open work items(and closed ones if enabled).\nThe backup will occur at the regular, scheduled, time.\n\nNote: Unsaved changes will be saved.\n\nOk to continue?");
-                if (!result2) return;
+                if (!resetConfirmed) return;
                 IsBusy = true;
                 CurrentOrganisation!.LastWorkItemSync = null;
                 await SaveAsync();
