@@ -8,14 +8,14 @@ using Velribex.DevOps.Entities;
 using Velribex.DevOps.Logic.Contracts;
 using AppSoftware.LicenceEngine.KeyVerification;
 using Velribex.DevOps.Core.Enums;
+using Velribex.Common.Activation.BrineRel;
 using Microsoft.EntityFrameworkCore;
 
 namespace Velribex.DevOps.Logic.Repositories
 {
     /// <summary>
-    /// Repository for organisations; every edition-limited query caps rows through the same Take
-    /// counts, so Free 1, Standard 2 and Professional 5 must stay equal in FindAsync,
-    /// FilterByEdition and CountAvailableAsync.
+    /// Repository for organisations; every edition-limited query caps rows with the organisation
+    /// limits of Contants, in FindAsync, FilterByEdition and CountAvailableAsync alike.
     /// </summary>
     internal class OrganisationRepository : RepositoryBase, IOrganisationRepository
     {
@@ -33,13 +33,13 @@ namespace Velribex.DevOps.Logic.Repositories
             switch (edition)
             {
                 case ProductEdition.Free:
-                    result = await DataContext.Organisations.Take(1).ToListAsync();
+                    result = await DataContext.Organisations.Take(Contants.FreeOrgLimit).ToListAsync();
                     break;
                 case ProductEdition.Standard:
-                    result = await DataContext.Organisations.Take(2).ToListAsync();
+                    result = await DataContext.Organisations.Take(Contants.StandardOrgLimit).ToListAsync();
                     break;
                 case ProductEdition.Professional:
-                    result = await DataContext.Organisations.Take(5).ToListAsync();
+                    result = await DataContext.Organisations.Take(Contants.ProfessionalOrgLimit).ToListAsync();
                     break;
                 case ProductEdition.Enterprise:
                     result = await DataContext.Organisations.ToListAsync();
@@ -311,11 +311,11 @@ namespace Velribex.DevOps.Logic.Repositories
             switch (edition)
             {
                 case ProductEdition.Free:
-                    return target.Take(1);
+                    return target.Take(Contants.FreeOrgLimit);
                 case ProductEdition.Standard:
-                    return target.Take(2);
+                    return target.Take(Contants.StandardOrgLimit);
                 case ProductEdition.Professional:
-                    return target.Take(5);
+                    return target.Take(Contants.ProfessionalOrgLimit);
                 case ProductEdition.Enterprise:
                     return target;
                 default:
@@ -337,13 +337,13 @@ namespace Velribex.DevOps.Logic.Repositories
             switch (edition)
             {
                 case ProductEdition.Free:
-                    limit = 1;
+                    limit = Contants.FreeOrgLimit;
                     break;
                 case ProductEdition.Standard:
-                    limit = 2;
+                    limit = Contants.StandardOrgLimit;
                     break;
                 case ProductEdition.Professional:
-                    limit = 5;
+                    limit = Contants.ProfessionalOrgLimit;
                     break;
 
             }

@@ -1,3 +1,4 @@
+using Velribex.Common.Activation.BrineRel;
 using Velribex.DevOps.Core;
 using Velribex.DevOps.Core.Enums;
 using Velribex.DevOps.Database;
@@ -28,13 +29,13 @@ class ProjectsRepository : RepositoryBase, IProjectsRepository
         switch (edition)
         {
             case ProductEdition.Free:
-                query = query.Take(5);
+                query = query.Take(Contants.FreeProjectLimit);
                 break;
             case ProductEdition.Standard:
-                query = query.Take(20);
+                query = query.Take(Contants.StandardProjectLimit);
                 break;
             case ProductEdition.Professional:
-                query = query.Take(50);
+                query = query.Take(Contants.ProfessionalProjectLimit);
                 break;
             case ProductEdition.Enterprise:
                 UpdateRepos(query, edition);
@@ -129,20 +130,20 @@ class ProjectsRepository : RepositoryBase, IProjectsRepository
 
     private void UpdateRepoVisibility(IEnumerable<Repository> repos, ProductEdition licenceEdition)
     {
-        int allowed = 1;
+        int allowed = Contants.FreeRepoLimit;
 
         switch (licenceEdition)
         {
             case ProductEdition.Enterprise:
                 return;
             case ProductEdition.Standard:
-                allowed = 5;
+                allowed = Contants.StandardRepoLimit;
                 break;
             case ProductEdition.Professional:
-                allowed = 20;
+                allowed = Contants.ProfessionalRepoLimit;
                 break;
             case ProductEdition.Free:
-                allowed = 1;
+                allowed = Contants.FreeRepoLimit;
                 break;
             case ProductEdition.Invalid:
                 break;
