@@ -33,14 +33,14 @@ namespace Velribex.DevOps.Entities
                     // Self-hosted servers serve feeds under the organisation URL itself, without
                     // its trailing slash.
                     string url = organisation.Url.TrimEnd('/');
-                    string query2 = "/nuget/v3/index.json";
-                    string proj2 = string.Empty;
+                    string serverQuery = "/nuget/v3/index.json";
+                    string serverProject = string.Empty;
                     if (!string.IsNullOrWhiteSpace(feed.ProjectName))
                     {
-                        proj2 = feed.ProjectName + "/";
+                        serverProject = feed.ProjectName + "/";
                     }
 
-                    return $"{url}/{proj2}_packaging/{feed.Name}{query2}";
+                    return $"{url}/{serverProject}_packaging/{feed.Name}{serverQuery}";
                 default:
                     throw new Exception("Unexpected organistation type");
             }

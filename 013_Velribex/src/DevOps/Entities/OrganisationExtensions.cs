@@ -22,7 +22,7 @@ namespace Velribex.DevOps.Entities
                     break;
                 case BackupScheduleType.Weekly:
                     // Weeks are converted to days, e.g. a timespan of 2 gives 14 days.
-                    organisation.NextBackup = updated.AddDays((double)organisation.BackupTimespan * 7);
+                    organisation.NextBackup = updated.AddDays(organisation.BackupTimespan * 7);
                     break;
                 case BackupScheduleType.Monthly:
                     // AddMonths takes whole months, so any fraction in the timespan is discarded.

@@ -103,7 +103,7 @@ namespace Velribex.DevOps.Logic
             var exMsg = msg.Trim();
             // Environment.NewLine is replaced before "\n" so a Windows "\r\n" becomes one tag
             // rather than leaving a stray "\r". Example: "a\r\nb" becomes "a<br />b".
-            exMsg = exMsg.ToString().Replace(Environment.NewLine, "<br />").Replace("\n", "<br />");
+            exMsg = exMsg.Replace(Environment.NewLine, "<br />").Replace("\n", "<br />");
            
             await SendNotificationAsync(NotificationType.BackupFailureWarning, settings.AdminEmailAddress, BuildExceptionDictionary(settings, exMsg));
         }

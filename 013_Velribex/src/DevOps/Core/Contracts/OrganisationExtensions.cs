@@ -17,9 +17,9 @@ namespace Velribex.DevOps.Core.Contracts
                 url = url.Substring(0, url.Length - 1);
             }
 
-            var sep= url.LastIndexOf("/");
-            var urlbase = url.Substring(0, sep);
-            var orgName = url.Substring(sep +1);
+            var lastSlash= url.LastIndexOf("/");
+            var urlbase = url.Substring(0, lastSlash);
+            var orgName = url.Substring(lastSlash +1);
 
             results.Add("url", urlbase);
             results.Add("name", orgName);

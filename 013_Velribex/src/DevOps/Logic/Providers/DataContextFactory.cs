@@ -23,8 +23,7 @@ namespace Velribex.DevOps.Logic.Providers
         {
             get
             {
-                var provider = ServiceHost.GetRequiredService<IConfigurationHelper>();
-                return provider.Settings;
+                return ServiceHost.GetRequiredService<IConfigurationHelper>().Settings;
             }
         }
 

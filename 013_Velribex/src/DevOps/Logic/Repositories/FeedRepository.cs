@@ -143,8 +143,8 @@ namespace Velribex.DevOps.Logic.Repositories
         /// </summary>
         public async Task CleanUpAvailableFeedsAsync(int organisationId, IEnumerable<string> liveIds)
         {
-            var availab = await FindAvailableFeedsAsync(organisationId);
-            var removedAvailable = availab.Where(x => !liveIds.Contains(x.RemoteID));
+            var availableFeeds = await FindAvailableFeedsAsync(organisationId);
+            var removedAvailable = availableFeeds.Where(x => !liveIds.Contains(x.RemoteID));
 
             // In-use feeds are only checked when at least one available feed is going away. For
             // example, with 3 available feeds stored and liveIds holding 2 of them, 1 is removed
@@ -152,8 +152,8 @@ namespace Velribex.DevOps.Logic.Repositories
             // cleared.
             if (removedAvailable.Any())
             {
-                var fned = await FindFeedsAsync(organisationId);
-                var removedInUse = fned.Where(x => !liveIds.Contains(x.RemoteID));
+                var feeds = await FindFeedsAsync(organisationId);
+                var removedInUse = feeds.Where(x => !liveIds.Contains(x.RemoteID));
                 DataContext.Feeds.RemoveRange(removedInUse);
             }
 
