@@ -205,9 +205,9 @@ namespace Console.ViewModels
                     // false, so the command stays disabled.
                     switch (_licenceEdition)
                     {
-                        case ProductEdition.Free: return _organisations?.Count < 1;
-                        case ProductEdition.Standard: return _organisations?.Count < 2;
-                        case ProductEdition.Professional: return _organisations?.Count < 5;
+                        case ProductEdition.Free: return _organisations?.Count < Contants.FreeOrgLimit;
+                        case ProductEdition.Standard: return _organisations?.Count < Contants.StandardOrgLimit;
+                        case ProductEdition.Professional: return _organisations?.Count < Contants.ProfessionalOrgLimit;
                         case ProductEdition.Invalid: return false;
                         default: return true;
                     }
@@ -501,9 +501,9 @@ namespace Console.ViewModels
                     // the same change in the other.
                     switch (_licenceEdition)
                     {
-                        case ProductEdition.Free: return _organisations?.Count < 1;
-                        case ProductEdition.Standard: return _organisations?.Count < 2;
-                        case ProductEdition.Professional: return _organisations?.Count < 5;
+                        case ProductEdition.Free: return _organisations?.Count < Contants.FreeOrgLimit;
+                        case ProductEdition.Standard: return _organisations?.Count < Contants.StandardOrgLimit;
+                        case ProductEdition.Professional: return _organisations?.Count < Contants.ProfessionalOrgLimit;
                         case ProductEdition.Invalid: return false;
                         default: return true;
                     }

@@ -1,3 +1,4 @@
+using Velribex.Common.Activation.BrineRel;
 using Velribex.DevOps.Core.Enums;
 using Velribex.DevOps.Core.Models;
 using Velribex.DevOps.Entities;
@@ -1011,11 +1012,11 @@ public class OrganisationViewModel : ViewModel
             case ProductEdition.Enterprise:
                 return true;
             case ProductEdition.Standard:
-                return IncludedRepositories?.Count < 5;
+                return IncludedRepositories?.Count < Contants.StandardRepoLimit;
             case ProductEdition.Professional:
-                return IncludedRepositories?.Count < 20;
+                return IncludedRepositories?.Count < Contants.ProfessionalRepoLimit;
             case ProductEdition.Free:
-                return IncludedRepositories?.Count < 1;
+                return IncludedRepositories?.Count < Contants.FreeRepoLimit;
             default:
                 return false;
         }
