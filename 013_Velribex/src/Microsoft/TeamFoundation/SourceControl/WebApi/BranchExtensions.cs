@@ -5,12 +5,12 @@ namespace Microsoft.TeamFoundation.SourceControl.WebApi
 {
     public static class BranchExtensions 
     {
-        public static Branch ToLocal(this GitBranchStats teamProject, int repositoryId)
+        public static Branch ToLocal(this GitBranchStats branchStats, int repositoryId)
         {
             var results= new Branch();
             results.RepositoryId = repositoryId;
-            results.Name = teamProject.Name;
-            results.CurrentCommitId = teamProject.Commit.CommitId;
+            results.Name = branchStats.Name;
+            results.CurrentCommitId = branchStats.Commit.CommitId;
             return results;
         }
 
