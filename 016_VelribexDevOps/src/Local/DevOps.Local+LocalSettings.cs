@@ -7,16 +7,14 @@ namespace Velribex.DevOps.Local;
 public static partial class LocalSettingsExtensions {
     public static string BuildSqliteConnectionString(this LocalSettings settings) {
 
-        SqliteConnectionStringBuilder build = new();
-
-        string database = settings.Database!;
+        SqliteConnectionStringBuilder builder = new();
 
         // Server is used as the folder and Database as the file name, and both must be set. For
         // example, folder "data" and "ops.db" give "data/ops.db" on Linux.
-        string path = Path.Combine(settings.Server!, database);
+        string path = Path.Combine(settings.Server!, settings.Database!);
 
-        build.DataSource = path;
+        builder.DataSource = path;
 
-        return build.ConnectionString;
+        return builder.ConnectionString;
     }
 }

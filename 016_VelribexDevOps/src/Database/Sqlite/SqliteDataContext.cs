@@ -28,11 +28,9 @@ public class SqliteDataContext : BaseDataContext, ISqlieDataContext {
 
         });
 
-        SqliteDataContext context = new(builder.Options) {
+        return new SqliteDataContext(builder.Options) {
             ConnectionString = connectionString
         };
-
-        return context;
     }
 
     /// <summary>
