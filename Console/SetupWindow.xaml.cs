@@ -28,9 +28,9 @@ public partial class SetupWindow : MetroWindow
     {
         InitializeComponent();
         // Null options fall back to the defaults.
-        var op = options == null ? new SetupOptions() : options;
+        var setupOptions = options == null ? new SetupOptions() : options;
         // The view model drives the wizard control directly.
-        ViewModel = new SetupViewModel(wzrControl, op);
+        ViewModel = new SetupViewModel(wzrControl, setupOptions);
         ViewModel.OnComplete += OnComplete;
     }
 

@@ -43,7 +43,7 @@ namespace Console
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            var v = (SplashViewModel)DataContext;
+            var viewModel = (SplashViewModel)DataContext;
 
             Task.Run(async () =>
             {
@@ -51,7 +51,7 @@ namespace Console
                 {
                     // StatusText is set from a pool thread here, so the binding sees the change
                     // off the UI thread.
-                    v.StatusText = "Loading...";
+                    viewModel.StatusText = "Loading...";
                     var helper = ServiceHost.GetRequiredService<IConfigurationHelper>();
                     // Without a stored connection string there is nothing to test, so setup opens
                     // with its connection settings shown.
@@ -64,7 +64,7 @@ namespace Console
                     using (var dbFactory = ServiceHost.GetRequiredService<IDataContextFactory>())
                     using (var dataconnection = dbFactory.Context)
                     {
-                        v.StatusText = "Connecting...";
+                        viewModel.StatusText = "Connecting...";
                         var status = await dataconnection.CanConnectToServerAsync();
 
                         if (!status)

@@ -102,8 +102,8 @@ namespace Console.ViewModels
         /// </summary>
         public LogViewerViewModel()
         {
-            var dt = DateTime.Now;
-            ToDate = new DateTime(dt.Year, dt.Month, dt.Day, 23, 59, 59);
+            var now = DateTime.Now;
+            ToDate = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59);
             var from = ToDate.AddDays(-3);
             FromDate = new DateTime(from.Year, from.Month, from.Day, 0, 0, 0);
         }

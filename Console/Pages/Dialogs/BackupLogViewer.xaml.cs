@@ -57,13 +57,13 @@ namespace Console.Pages.Dialogs
                 if (record != null)
                 {
 
-                    var w = new BackupDetailWindow(record.Id);
+                    var window = new BackupDetailWindow(record.Id);
                     // The first open MetroWindow becomes the owner, so the detail window stays
                     // over it; First throws if none is open.
                     var owner = Application.Current.Windows.OfType<MetroWindow>().First();
-                    w.Owner = owner;
+                    window.Owner = owner;
                     // Show is not modal, so several detail windows can be open at once.
-                    w.Show();
+                    window.Show();
                 }
             }
 
