@@ -201,8 +201,7 @@ namespace Velribex.DevOps.Logic
             var msg = message;
             foreach (var key in valueSet.Keys)
             {
-                var value = valueSet[key];
-                msg = msg.Replace(key, value);
+                msg = msg.Replace(key, valueSet[key]);
             }
             return msg;
         }

@@ -60,8 +60,7 @@ namespace Velribex.DevOps.Logic.Tasks
 
         public async Task<bool> HasPendingSync(ProductEdition edition)
         {
-            var count = await _organisationRepository.CountPendingSyncAsync(edition);
-            return count > 0;
+            return await _organisationRepository.CountPendingSyncAsync(edition) > 0;
         }
 
         /// <summary>
